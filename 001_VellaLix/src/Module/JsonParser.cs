@@ -1,0 +1,15 @@
+using VellaLix.Module.RestAPI;
+using VellaLix.Utils.Common;
+using Newtonsoft.Json;
+using VellaLix.Utils.extension;
+
+namespace VellaLix.Module
+{
+    /// <summary>
+    /// Declares no members, so it adds nothing beyond the type name.
+    /// </summary>
+    public class JsonParser
+    {
+
+    }
+}
