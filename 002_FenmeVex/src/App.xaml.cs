@@ -63,6 +63,9 @@ namespace FenmeVex
         protected override void OnStartup(StartupEventArgs e)
         {
             String path = AppPathUtils.GetLogDir();
+            // log4net.config (beside the exe) writes into %property{LogDir}, the folder LogUploader uploads.
+            GlobalContext.Properties["LogDir"] = path;
+            XmlConfigurator.Configure(new System.IO.FileInfo(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "log4net.config")));
             setup_crash_handler(path);
 
             SetLanguageDictionary();
@@ -84,7 +87,7 @@ namespace FenmeVex
                 String appDataPath = AppPathUtils.GetAppDataPath();
                 // The service must exist before the pipe and AppUIState are initialised, since
                 // both run after it here.
-                NemoServiceFactory.createNemoService(AppUIState.getIntance(), appDataPath, false, WinDeviceType.dvcPC);
+                NemoServiceFactory.createNemoService(AppUIState.getIntance(), appDataPath, false, WinDeviceType.PC_CLIENT);
                 //check cmd parameters
                 if (e.Args.Length > 0)
                 {

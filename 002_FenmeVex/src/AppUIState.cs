@@ -85,7 +85,7 @@ namespace FenmeVex
         private String mSharingLocalCameraLink = String.Empty;
         private String mContentOnlyConnectNum = String.Empty;
 
-        private ViewModel.UIDualStreamSharingType mUIDualStreamSharingType = ViewModel.UIDualStreamSharingType.Content;
+        private ViewModel.UIDualStreamSharingType mUIDualStreamSharingType = ViewModel.UIDualStreamSharingType.Screen;
         private DualStreamStateManaged mDualStreamState = DualStreamStateManaged.DualStream_Idle;
         private String mMediaSharingFile = String.Empty;
         private String mMediaSharingPath = String.Empty;
@@ -1092,7 +1092,7 @@ namespace FenmeVex
         /// </summary>
         public void ParentWindowBtnDisable()
         {
-            if (ViewModel.UIDialType.ContentViewOnly == CallType)
+            if (ViewModel.UIDialType.ContentOnly == CallType)
             {
                 if (null != mContentRecvWindow)
                 {
@@ -1110,7 +1110,7 @@ namespace FenmeVex
 
         public void ParentWindowResume()
         {
-            if (ViewModel.UIDialType.ContentViewOnly == CallType)
+            if (ViewModel.UIDialType.ContentOnly == CallType)
             {
                 if (null != mContentRecvWindow)
                 {
@@ -1339,13 +1339,16 @@ namespace FenmeVex
         public void onValidatePassword(ViewModel.DeviceInfo target, String callUrl)
         {
             CloseMeetingManagerWindow();
-            mMainCtlWindow.Hide();
+            if (null != mMainCtlWindow)
+            {
+                mMainCtlWindow.Hide();
+            }
             if (CallType == ViewModel.UIDialType.AudioVideo)
             {
                 OpenCallSessionWindow();
                 ((ViewModel.CallSessionViewModel)mCallSessionWindow.DataContext).onValidatPassword(target, callUrl);
             }
-            else if (CallType == ViewModel.UIDialType.ContentViewOnly)
+            else if (CallType == ViewModel.UIDialType.ContentOnly)
             {
                 OpenContentRecvWindow();
                 ((ViewModel.ContentRecvViewModel)mContentRecvWindow.DataContext).onValidatPassword(target, callUrl);
@@ -1956,7 +1959,7 @@ namespace FenmeVex
                 SDKLayoutInfoManaged addItemInfo = new SDKLayoutInfoManaged();
                 addItemInfo.isContent = true;
                 addItemInfo.dataSourceID = String.Empty;
-                addItemInfo.layoutVideoState = LayoutVideoStateManaged.LayoutVideoState_VIDEOING;
+                addItemInfo.layoutVideoState = LayoutVideoStateManaged.VIDEO_SHOWING;
 
                 lis.Insert(0, addItemInfo);
 
@@ -2080,7 +2083,7 @@ namespace FenmeVex
                 getIntance().CallSessionMode = UICallSessionMode.CallOnly;
                 getIntance().IsScheduledMeeetingControl = true;
                 getIntance().ScheduledMeeetingId = string.Empty;
-                onCallUrlInfo_priv(callInfo, RestAPIResults.SUCCEED);
+                onCallUrlInfo_priv(callInfo, RestAPIResults.REST_API_SUCCESS);
             }
             ));
         }
@@ -2198,23 +2201,24 @@ namespace FenmeVex
 
                 switch (status.ErrorCode)
                 {
-                    case WSError.WS_Unknown:
+                    case WSError.E_UNKOWN:
                         break;
-                    case WSError.WS_SRVAcountInDeliquency:
+                    case WSError.E_INVALIDATE_SECURITY_KEY:
                         CloseCallSessionWindow();
                         CloseContentRecvWindow();
                         CloseMainControlWindow();
                         OpenLoginWindow();
                         break;
-                    case WSError.WS_SRVTickoutSameAccount:
+                    case WSError.E_LOGIN_FROM_OTHER_DEVICE:
                         CloseHostLiveWindow();
                         CloseCallSessionWindow();
                         CloseContentRecvWindow();
                         // The kickout flag is set on the main window around its close, then
-                        // cleared. The getter creates a window here if none existed.
-                        MainControlWindow.SetKitoutFlag(true);
+                        // cleared on that same window, so no new hidden window is left behind.
+                        View.MainWindow kickedWindow = MainControlWindow;
+                        kickedWindow.SetKitoutFlag(true);
                         CloseMainControlWindow();
-                        MainControlWindow.SetKitoutFlag(false);
+                        kickedWindow.SetKitoutFlag(false);
                         OpenLoginWindow();
                         ((LoginViewModel)mLoginWindow.DataContext).onTickout();
                         break;
@@ -2272,7 +2276,7 @@ namespace FenmeVex
         /// </summary>
         private void onRestLoginResult_priv(RestAPIResults result)
         {
-            if (result == RestAPIResults.SUCCEED)
+            if (result == RestAPIResults.REST_API_SUCCESS)
             {
                 mLoginWindow.Hide();
 
@@ -2306,7 +2310,7 @@ namespace FenmeVex
         /// </summary>
         private void onRestAnonLoginResult_priv(RestAPIResults result)
         {
-            if (result == RestAPIResults.SUCCEED)
+            if (result == RestAPIResults.REST_API_SUCCESS)
             {
                 if (updateScreenTimer == null)
                 {
@@ -2372,7 +2376,7 @@ namespace FenmeVex
         public void onRestUserDeviceListChanged(List<VellaLix.Module.RestAPI.UserDevice> devices, RestAPIResults result)
         {
             log.Info("onRestUserDeviceListChanged RestAPIResults: " + result);
-            if (result != RestAPIResults.SUCCEED)
+            if (result != RestAPIResults.REST_API_SUCCESS)
             {
                 return;
             }
@@ -2482,7 +2486,7 @@ namespace FenmeVex
                 {
                     mCallSessionWindow.onCallUrlInfo(urlInfo, result);
                 }
-                else if (result == RestAPIResults.SUCCEED && null == mCallSessionWindow && mCallState != CallStateManaged.CALL_LINE_CONNECTED && null != urlInfo)
+                else if (result == RestAPIResults.REST_API_SUCCESS && null == mCallSessionWindow && mCallState != CallStateManaged.CALL_LINE_CONNECTED && null != urlInfo)
                 {
                     DataManager.GetInstance().onCallUrlInfo(urlInfo, CallType, result);
                 }
@@ -2510,13 +2514,13 @@ namespace FenmeVex
         /// </summary>
         private void onValidatePasswordResult_priv(RestAPIResults result)
         {
-            if (result == RestAPIResults.SUCCEED)
+            if (result == RestAPIResults.REST_API_SUCCESS)
             {
                 if (CallType == ViewModel.UIDialType.AudioVideo)
                 {
                     ((CallSessionViewModel)mCallSessionWindow.DataContext).onPasswordResult(true);
                 }
-                else if (CallType == ViewModel.UIDialType.ContentViewOnly)
+                else if (CallType == ViewModel.UIDialType.ContentOnly)
                 {
                     ((ContentRecvViewModel)mContentRecvWindow.DataContext).onPasswordResult(true);
                 }
@@ -2528,7 +2532,7 @@ namespace FenmeVex
                 {
                     eventHandle = !((CallSessionViewModel)mCallSessionWindow.DataContext).onPasswordResult(false);
                 }
-                else if (CallType == ViewModel.UIDialType.ContentViewOnly)
+                else if (CallType == ViewModel.UIDialType.ContentOnly)
                 {
                     eventHandle = !((ContentRecvViewModel)mContentRecvWindow.DataContext).onPasswordResult(false);
                 }
@@ -2605,7 +2609,7 @@ namespace FenmeVex
                         // here.
                         mCallSessionWindow.onCalling(info.callIndex, SelectedDevice);
                     }
-                    else if (CallType == ViewModel.UIDialType.ContentViewOnly)
+                    else if (CallType == ViewModel.UIDialType.ContentOnly)
                     {
                         OpenContentRecvWindow();
                         ((ContentRecvViewModel)mContentRecvWindow.DataContext).onCalling(info.callIndex, SelectedDevice);
@@ -2635,7 +2639,7 @@ namespace FenmeVex
                             mCallSessionWindow.onCallConnected(info.callIndex, info.vcnumber);
                         }
                     }
-                    else if (CallType == ViewModel.UIDialType.ContentViewOnly)
+                    else if (CallType == ViewModel.UIDialType.ContentOnly)
                     {
                         if (null != mContentRecvWindow)
                         {
@@ -2675,7 +2679,7 @@ namespace FenmeVex
         {
             if(contentStateInfo.contentState == ContentStateManaged.MS_CONTENT_SEND_STARTED)
             {
-                if (CallType != ViewModel.UIDialType.ContentViewOnly)
+                if (CallType != ViewModel.UIDialType.ContentOnly)
                 {
                     if (null != mContentRecvWindow)
                     {
@@ -2699,7 +2703,7 @@ namespace FenmeVex
             {
                 CloseContentSendWindow();
 
-                if (CallType != ViewModel.UIDialType.ContentViewOnly)
+                if (CallType != ViewModel.UIDialType.ContentOnly)
                 {
                     IsRecvImageContent = true;
                     InsertContentElemt(mStreamInfo);
@@ -2712,7 +2716,7 @@ namespace FenmeVex
             }
             else
             {
-                if (CallType != ViewModel.UIDialType.ContentViewOnly)
+                if (CallType != ViewModel.UIDialType.ContentOnly)
                 {
                     IsRecvImageContent = false;
                     if (null != mCallSessionWindow)
@@ -2835,7 +2839,7 @@ namespace FenmeVex
         {
             mAppDispatcher.BeginInvoke((Action) (() =>
             {
-                if (CallType != ViewModel.UIDialType.ContentViewOnly)
+                if (CallType != ViewModel.UIDialType.ContentOnly)
                 {
                     ((CallSessionViewModel)CallSessionWindow.DataContext).onContentFrameReady(bs);
                 }
@@ -2898,7 +2902,7 @@ namespace FenmeVex
             log.Info("onRestChangedPasswordResult RestAPIResults: " + result);
             mAppDispatcher.BeginInvoke((Action)(() =>
             {
-                if (result == RestAPIResults.SUCCEED)
+                if (result == RestAPIResults.REST_API_SUCCESS)
                 {
                     LoginPassword = newPass;
                 }
@@ -3049,11 +3053,11 @@ namespace FenmeVex
         /// </summary>
         private void onMicArrayBestMicChanged_priv(int index)
         {
-            MediaDevInfoManaged[] lis = VellaLix.Service.NemoServiceFactory.getNemoService().GetMediaDevList(MediaDevTypeManaged.MediaDev_AudioCap);
+            MediaDevInfoManaged[] lis = VellaLix.Service.NemoServiceFactory.getNemoService().GetMediaDevList(MediaDevTypeManaged.MEDIA_DEV_AUDIO_IN);
             if (index >= 0 && index < 2 && lis.Length > index)
             {
                 ChooseDevParamManaged param = new ChooseDevParamManaged();
-                param.devType = MediaDevTypeManaged.MediaDev_AudioCap;
+                param.devType = MediaDevTypeManaged.MEDIA_DEV_AUDIO_IN;
                 param.symbolicLink = lis[index].symbolicLink;
                 param.vidCapOrdinal = VideoCaptureOrdinalManaged.CAP_ORDINAL_MAIN;
 
@@ -3188,12 +3192,12 @@ namespace FenmeVex
                 }
 
                 log.Info("onDualStreamStateChanged, UIDualStreamSharingType:" + UIDualStreamSharingType);
-                if (UIDualStreamSharingType == ViewModel.UIDualStreamSharingType.Content)
+                if (UIDualStreamSharingType == ViewModel.UIDualStreamSharingType.Screen)
                 {
                     //start capture screent
                     VellaLix.Service.NemoServiceFactory.getNemoService().startScreenCapture();
 
-                    if (CallType != ViewModel.UIDialType.ContentViewOnly)
+                    if (CallType != ViewModel.UIDialType.ContentOnly)
                     {
                         if(null != mContentRecvWindow)
                         {
@@ -3238,7 +3242,7 @@ namespace FenmeVex
                     mCallSessionWindow.SetContentSendLayout(false);
                 }
 
-                if (UIDualStreamSharingType == ViewModel.UIDualStreamSharingType.Content)
+                if (UIDualStreamSharingType == ViewModel.UIDualStreamSharingType.Screen)
                 {
                     VellaLix.Service.NemoServiceFactory.getNemoService().stopScreenCapture();
                 }
@@ -3260,7 +3264,7 @@ namespace FenmeVex
                 if (state == DualStreamStateManaged.DualStream_ShareStarted)
                 {
                     CloseContentSendWindow();
-                    if ((mode == DualStreamModeManaged.DualStream_Both || mode == DualStreamModeManaged.DualStream_Recv) && CallType == ViewModel.UIDialType.ContentViewOnly)
+                    if ((mode == DualStreamModeManaged.DualStream_Both || mode == DualStreamModeManaged.DualStream_Recv) && CallType == ViewModel.UIDialType.ContentOnly)
                     {
                         OpenContentRecvWindow();
                         ((ContentRecvViewModel)mContentRecvWindow.DataContext).onContentRecving(true);
@@ -3272,7 +3276,7 @@ namespace FenmeVex
                     {
                         CloseContentSendWindow();
                     }
-                    if (CallType != ViewModel.UIDialType.ContentViewOnly)
+                    if (CallType != ViewModel.UIDialType.ContentOnly)
                     {
                         if (null != mContentRecvWindow)
                         {

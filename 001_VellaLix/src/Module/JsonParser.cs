@@ -1,7 +1,6 @@
 using VellaLix.Module.RestAPI;
 using VellaLix.Utils.Common;
 using Newtonsoft.Json;
-using VellaLix.Utils.extension;
 
 namespace VellaLix.Module
 {

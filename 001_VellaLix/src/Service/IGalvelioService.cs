@@ -156,11 +156,11 @@ namespace VellaLix.Service
 
         void dbUpdateServerAddress(string address);
 
-        DBGalvelioRoomConfig dbGetGalvelioRoomConfig();
+        DBNemoRoomConfig dbGetGalvelioRoomConfig();
         /// <summary>
         /// waitDone defaults to false, so the caller does not block unless it asks to.
         /// </summary>
-        void dbUpdateGalvelioRoomConfig(DBGalvelioRoomConfig config,bool waitDone = false);
+        void dbUpdateGalvelioRoomConfig(DBNemoRoomConfig config,bool waitDone = false);
 
         void dbClearCameraPreset();
         /// <summary>

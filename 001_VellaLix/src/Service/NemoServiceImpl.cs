@@ -17,7 +17,7 @@ using VellaLix.Module.ContentRecv;
 
 namespace VellaLix.Service
 {
-    internal class NemoServiceImpl : INemoService, IWinRTCSDKCallbacks, INativeMediaCallbacks
+    internal class NemoServiceImpl : IGalvelioService, IWinRTCSDKCallbacks, INativeMediaCallbacks
     {
         private RestAPI mRestAPI;
         private ContentMgr mContentMgr;
@@ -440,12 +440,16 @@ namespace VellaLix.Service
             mRestAPI.Login(user, password);
         }
 
-        public void restNemoRoomlogin(string sn, string model)
+        public void restGalvelioRoomlogin(string sn, string model)
         {
             mRestAPI.NemoRoomlogin(sn, model);
         }
-        public void restNemoRoomlogout(string sn)
+        public void restGalvelioRoomlogout(string sn)
         {
+            mRestAPI.Logout(sn);
+
+            mAccessMgr.disconnect();
+            mWhiteboardMgr.disconnect();
         }
 
         /// <summary>
@@ -858,12 +862,12 @@ namespace VellaLix.Service
             mDbMgr.updateServerAddress(address,false);
         }
 
-        public DBNemoRoomConfig dbGetNemoRoomConfig()
+        public DBNemoRoomConfig dbGetGalvelioRoomConfig()
         {
             return mDbMgr.getNemoRoomConfig();
         }
 
-        public void dbUpdateNemoRoomConfig(DBNemoRoomConfig config, bool waitDone = false)
+        public void dbUpdateGalvelioRoomConfig(DBNemoRoomConfig config, bool waitDone = false)
         {
             mDbMgr.updateNemoRoomConfig(config, waitDone);
         }
@@ -1260,7 +1264,7 @@ namespace VellaLix.Service
             // provisioning config is then not refreshed, because there is nothing to reach.
             if (ipAddr == null || ipAddr.Length == 0)
             {
-                mRTCSDK.notifyNetworkChanged("", (int)NetworkTypeManaged.NetworkTypeUnknown, "");
+                mRTCSDK.notifyNetworkChanged("", (int)NetworkTypeManaged.NETWORK_UNKNOWN, "");
             }
             else
             {
@@ -1604,7 +1608,7 @@ namespace VellaLix.Service
             AudioDeviceTypeManaged audioDevType;
             AudioDeviceEventManaged audioEvent = null;
 
-            if (type == MediaDevTypeManaged.DEV_TYPE_SPEAKER)
+            if (type == MediaDevTypeManaged.MEDIA_DEV_AUDIO_OUT)
             {
                 audioDevType = AudioDeviceTypeManaged.AUDIO_DEVICE_TYPE_PLAYOUT;
                 audioEvent = mNativeMedia.GetAudioDeviceVolume(audioDevType);
@@ -1614,7 +1618,7 @@ namespace VellaLix.Service
                 }
             }
 
-            if (type == MediaDevTypeManaged.DEV_TYPE_MIC)
+            if (type == MediaDevTypeManaged.MEDIA_DEV_AUDIO_IN)
             {
                 audioDevType = AudioDeviceTypeManaged.AUDIO_DEVICE_TYPE_RECORDING;
                 audioEvent = mNativeMedia.GetAudioDeviceVolume(audioDevType);

@@ -3,10 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using FenmeVex.ViewModel;
-using VellaLix.Log;
 using VellaLix.Service;
-using vmeeting.Logical;
-using vmeeting.ViewModel;
 
 namespace FenmeVex.View
 {

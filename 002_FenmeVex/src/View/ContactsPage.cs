@@ -6,8 +6,6 @@ using FenmeVex.ViewModel;
 using VellaLix.Module.RestAPI;
 using VellaLix.Service;
 using System.Windows.Threading;
-using FenmeVex.Common.Model;
-using CApi_Wrapper;
 using System.Windows.Navigation;
 
 namespace FenmeVex.View

@@ -10,7 +10,6 @@ using VellaLix.Service;
 
 using FenmeVex.ViewModel;
 using System.Diagnostics;
-using FenmeVex.View.Util;
 using System.Text.RegularExpressions;
 using FenmeVex.View.Common;
 
@@ -46,6 +45,8 @@ namespace FenmeVex.View
         public LoginWindow()
         {
             InitializeComponent();
+            this.DataContext = new LoginViewModel();
+            ((LoginViewModel)this.DataContext).PropertyChanged += LoginViewModel_PropertyChanged;
             if (AppUIState.getIntance().mAnonymousLogin)
             {
                 this.AnonymousCallNotify();
@@ -79,7 +80,7 @@ namespace FenmeVex.View
                 System.Text.UTF8Encoding utf8 = new System.Text.UTF8Encoding(false);
                 string text = utf8.GetString(b);
                 VellaLix.Service.NemoServiceFactory.getNemoService().dbUpdateServerAddress(text);
-                VellaLix.Service.NemoServiceFactory.getNemoService().setServerAddress(address);
+                VellaLix.Service.NemoServiceFactory.getNemoService().setServerAddress(text);
             }
             
             CallNumberTB.Text = StringHandle.AnalysisCommon(AppUIState.getIntance().mAnonFulllStr, "code=");
@@ -194,6 +195,23 @@ namespace FenmeVex.View
             }
             tbMenu.IsChecked = false;
             SetRegisterStatus(true);
+        }
+
+        /// <summary>
+        /// A PasswordBox cannot be bound: the typed password goes to the view-model, and a
+        /// password the view-model sets (a remembered user) is shown in the box.
+        /// </summary>
+        private void passwordBox_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            ((LoginViewModel)this.DataContext).Password = passwordBox.Password;
+        }
+
+        private void LoginViewModel_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "Password" && passwordBox.Password != ((LoginViewModel)this.DataContext).Password)
+            {
+                passwordBox.Password = ((LoginViewModel)this.DataContext).Password;
+            }
         }
 
         //提示栏页面隐藏问题暂时解决方法
@@ -391,6 +409,7 @@ namespace FenmeVex.View
             }
 
             this.tbCellphoneInputErrorHint.Visibility = Visibility.Hidden;
+            ((LoginViewModel)this.DataContext).Register.Execute(null);
         }
 
         private void Step1PrevBtn_Click(object sender, RoutedEventArgs e)
@@ -423,6 +442,7 @@ namespace FenmeVex.View
             }
 
             this.tbVerificationCodeInputErrorHint.Visibility = Visibility.Hidden;
+            ((LoginViewModel)this.DataContext).VerityCode.Execute(null);
         }
 
         private void Step2PrevBtn_Click(object sender, RoutedEventArgs e)
@@ -457,6 +477,7 @@ namespace FenmeVex.View
             }
 
             this.tbEmailInputErrorHint.Visibility = Visibility.Hidden;
+            ((LoginViewModel)this.DataContext).RegisterUserInfo.Execute(null);
         }
 
         private void Step3PrevBtn_Click(object sender, RoutedEventArgs e)
@@ -482,6 +503,7 @@ namespace FenmeVex.View
 
             this.tbResetPasswdInputErrorHint.Visibility = Visibility.Hidden;
             this.tbVerificationCodeInputErrorHint.Visibility = Visibility.Hidden;
+            ((LoginViewModel)this.DataContext).VerityCode.Execute(null);
         }
 
         private void TorreraProtocol_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)

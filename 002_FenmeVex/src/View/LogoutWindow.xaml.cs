@@ -2,8 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using vmeeting.Logical;
-using vmeeting.ViewModel;
 
 namespace FenmeVex.View
 {

@@ -12,7 +12,6 @@ using FenmeVex.ViewModel;
 
 using WinRTCSDK;
 using VellaLix.Service;
-using VellaLix.Service.Rest;
 
 namespace FenmeVex.View
 {

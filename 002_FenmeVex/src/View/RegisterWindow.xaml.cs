@@ -46,7 +46,7 @@ namespace FenmeVex.View
 
         public void onRestChangedPasswordResult(RestAPIResults result)
         {
-            if (result == RestAPIResults.kCCPResultSuccess)
+            if (result == RestAPIResults.REST_API_SUCCESS)
             {
                 // In forgot-password mode a successful change ends the flow, so the window closes
                 // instead of moving on to step 3.
@@ -66,7 +66,7 @@ namespace FenmeVex.View
 
         public void onRestGetVerificationCodeResult(RestAPIResults result)
         {
-            if (result == RestAPIResults.kCCPResultSuccess)
+            if (result == RestAPIResults.REST_API_SUCCESS)
             {
                 this.RegisterStep1.Visibility = System.Windows.Visibility.Hidden;
                 this.RegisterStep2.Visibility = System.Windows.Visibility.Visible;
@@ -75,22 +75,22 @@ namespace FenmeVex.View
                 DataManager.GetInstance().StartResendTimer();
                 return;
             }
-            else if (result == RestAPIResults.kCCPResultPhoneNumberError)
+            else if (result == RestAPIResults.REST_API_VERIFICATION_CODE_ERROR_TELEPHONE_NUMBER_NULL)
             {
                 // Each known failure code swaps in its own message; any other failure code keeps
                 // whatever text the hint already has and only makes it visible.
                 this.tbCellphoneInputErrorHint.Text = (string)Application.Current.FindResource("TBCellphoneInputErrorHint");
             }
-            else if (result == RestAPIResults.kCCPResultVerfiyCodeExisted)
+            else if (result == RestAPIResults.REST_API_VERIFICATION_CODE_ERROR_ALREADY_EXISTED)
             {
                 this.tbCellphoneInputErrorHint.Text = (string)Application.Current.FindResource("TBVerificationCodeErrorAlreadyExistedHint");
             }
-            else if (result == RestAPIResults.kCCPResultVerfiyCodeNullOrEmpty)
+            else if (result == RestAPIResults.REST_API_VERIFICATION_CODE_ERROR_AREA_CODE_NULL)
             {
                 this.tbCellphoneInputErrorHint.Text = (string)Application.Current.FindResource("TBVerificationCodeErrorNumberNullHint");
             }
-            else if (result == RestAPIResults.kCCPResultMaxTimes ||
-                result == RestAPIResults.kCCPResultVerfiyCodeError)
+            else if (result == RestAPIResults.REST_API_VERIFICATION_CODE_ERROR_REACH_MAX_TIMES ||
+                result == RestAPIResults.REST_API_VERIFICATION_CODE_ERROR_SEND_FAILED)
             {
                 this.tbCellphoneInputErrorHint.Text = (string)Application.Current.FindResource("TBVerificationCodeErrorMaxTimesHint");
             }
@@ -100,7 +100,7 @@ namespace FenmeVex.View
 
         public void onRestVerifyVerificationCodeResult(RestAPIResults result)
         {
-            if (result == RestAPIResults.kCCPResultSuccess)
+            if (result == RestAPIResults.REST_API_SUCCESS)
             {
                 this.RegisterStep2.Visibility = System.Windows.Visibility.Hidden;
                 this.RegisterStep3.Visibility = System.Windows.Visibility.Visible;
@@ -114,7 +114,7 @@ namespace FenmeVex.View
         public void onRestRegisterResult(RestAPIResults result)
         {
             // On failure no hint is shown and step 3 stays on screen.
-            if (result == RestAPIResults.kCCPResultSuccess)
+            if (result == RestAPIResults.REST_API_SUCCESS)
             {
                 this.RegisterStep3.Visibility = System.Windows.Visibility.Hidden;
                 this.RegisterStep4.Visibility = System.Windows.Visibility.Visible;
@@ -152,8 +152,8 @@ namespace FenmeVex.View
 
         private void Step1NextBtn_Click(object sender, RoutedEventArgs e)
         {
-            // Accepts one or more digits and rejects an empty string; the check only sets the hint
-            // visibility and does not move to step 2.
+            // Accepts one or more digits and rejects an empty string; an accepted number asks for
+            // the code, and the reply (onRestGetVerificationCodeResult) moves to step 2.
             bool isValid = Regex.IsMatch(tbRegisterCellphone.Text, @"^[0-9]\d*$");
             if (isValid == false)
             {
@@ -162,6 +162,7 @@ namespace FenmeVex.View
             else
             {
                 tbCellphoneInputErrorHint.Visibility = Visibility.Hidden;
+                DataManager.GetInstance().Register.Execute(null);
             }
         }
 
@@ -176,6 +177,7 @@ namespace FenmeVex.View
             else
             {
                 tbVerificationCodeInputErrorHint.Visibility = Visibility.Hidden;
+                DataManager.GetInstance().VerityCode.Execute(null);
             }
         }
 
@@ -204,6 +206,7 @@ namespace FenmeVex.View
             {
                 tbRegisterNameErrorHint.Visibility = Visibility.Hidden;
                 tbRegisterPasswordErrorHint.Visibility = Visibility.Hidden;
+                DataManager.GetInstance().RegisterUserInfo.Execute(null);
             }
         }
 
@@ -217,6 +220,7 @@ namespace FenmeVex.View
             else
             {
                 tbRegisterEmailErrorHint.Visibility = Visibility.Hidden;
+                DataManager.GetInstance().RegisterEmail.Execute(null);
                 this.Close();
             }
         }
@@ -238,6 +242,7 @@ namespace FenmeVex.View
             {
                 tbResetPasswdInputErrorHint.Visibility = Visibility.Hidden;
                 tbVerificationCodeInputErrorHint.Visibility = Visibility.Hidden;
+                DataManager.GetInstance().VerityCode.Execute(null);
             }
         }
     }

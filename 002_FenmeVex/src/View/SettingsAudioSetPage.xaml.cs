@@ -90,23 +90,23 @@ namespace FenmeVex.View
             mAppSettngsInfo = AppUIState.getIntance().AppSettingsInfo;
 
             // Only microphone and speaker events are handled; other device types are ignored.
-            if (type != MediaDevTypeManaged.MediaDevTypeManaged_AudioCapturer &&
-                type != MediaDevTypeManaged.MediaDevTypeManaged_AudioRenderer)
+            if (type != MediaDevTypeManaged.MEDIA_DEV_AUDIO_IN &&
+                type != MediaDevTypeManaged.MEDIA_DEV_AUDIO_OUT)
             {
                 return;
             }
 
             // A removed device clears the saved ID, so the check falls back to the device with the
             // communications role and saves it.
-            if (evt == MediaDevEventManaged.MediaDevEventManaged_Removed)
+            if (evt == MediaDevEventManaged.MEDIA_DEV_REMOVED)
             {
                 switch (type)
                 {
-                    case MediaDevTypeManaged.MediaDevTypeManaged_AudioCapturer:
+                    case MediaDevTypeManaged.MEDIA_DEV_AUDIO_IN:
                         mAppSettngsInfo.audioInID = string.Empty;
                         CheckAudioInDevice();
                         break;
-                    case MediaDevTypeManaged.MediaDevTypeManaged_AudioRenderer:
+                    case MediaDevTypeManaged.MEDIA_DEV_AUDIO_OUT:
                         mAppSettngsInfo.audioOutID = string.Empty;
                         CheckAudioOutDevice();
                         break;
@@ -121,10 +121,10 @@ namespace FenmeVex.View
 
             switch (type)
             {
-                case MediaDevTypeManaged.MediaDevTypeManaged_AudioCapturer:
+                case MediaDevTypeManaged.MEDIA_DEV_AUDIO_IN:
                     InitAudioInDeviceList();                
                     break;
-                case MediaDevTypeManaged.MediaDevTypeManaged_AudioRenderer:
+                case MediaDevTypeManaged.MEDIA_DEV_AUDIO_OUT:
                     InitAudioOutDeviceList();
                     break;
                 default:
@@ -136,7 +136,7 @@ namespace FenmeVex.View
 
         private void CheckAudioInDevice()
         {
-            audioInDeviceList = NemoServiceFactory.getNemoService().GetMediaDevList(MediaDevTypeManaged.MediaDevTypeManaged_AudioCapturer);
+            audioInDeviceList = NemoServiceFactory.getNemoService().GetMediaDevList(MediaDevTypeManaged.MEDIA_DEV_AUDIO_IN);
 
             int i = 0;
             Boolean isFindAudioIn = false;
@@ -150,7 +150,7 @@ namespace FenmeVex.View
                     if (audioInDeviceList[i].symbolicLink.Equals(mAppSettngsInfo.audioInID))
                     {
                         isFindAudioIn = true;
-                        mChooseDevParam.devType = MediaDevTypeManaged.MediaDevTypeManaged_AudioCapturer;
+                        mChooseDevParam.devType = MediaDevTypeManaged.MEDIA_DEV_AUDIO_IN;
                         mChooseDevParam.symbolicLink = audioInDeviceList[i].symbolicLink;
                         NemoServiceFactory.getNemoService().ChooseMediaDev(mChooseDevParam);
                         break;
@@ -163,7 +163,7 @@ namespace FenmeVex.View
                         if (audioInDeviceList[i].audioDevInfo.bCommunicationsRole == true)
                         {
                             mAppSettngsInfo.audioInID = audioInDeviceList[i].symbolicLink;
-                            mChooseDevParam.devType = MediaDevTypeManaged.MediaDevTypeManaged_AudioCapturer;
+                            mChooseDevParam.devType = MediaDevTypeManaged.MEDIA_DEV_AUDIO_IN;
                             mChooseDevParam.symbolicLink = audioInDeviceList[i].symbolicLink;
                             NemoServiceFactory.getNemoService().ChooseMediaDev(mChooseDevParam);
                             SetAppSettingsInfo();
@@ -182,7 +182,7 @@ namespace FenmeVex.View
 
         private void CheckAudioOutDevice()
         {
-            audioOutDeviceList = NemoServiceFactory.getNemoService().GetMediaDevList(MediaDevTypeManaged.MediaDevTypeManaged_AudioRenderer);
+            audioOutDeviceList = NemoServiceFactory.getNemoService().GetMediaDevList(MediaDevTypeManaged.MEDIA_DEV_AUDIO_OUT);
 
             int i = 0;
             Boolean isFindAudioOut = false;
@@ -196,7 +196,7 @@ namespace FenmeVex.View
                     if (audioOutDeviceList[i].symbolicLink.Equals(mAppSettngsInfo.audioOutID))
                     {
                         isFindAudioOut = true;
-                        mChooseDevParam.devType = MediaDevTypeManaged.MediaDevTypeManaged_AudioRenderer;
+                        mChooseDevParam.devType = MediaDevTypeManaged.MEDIA_DEV_AUDIO_OUT;
                         mChooseDevParam.symbolicLink = audioOutDeviceList[i].symbolicLink;
                         NemoServiceFactory.getNemoService().ChooseMediaDev(mChooseDevParam);
                         break;
@@ -209,7 +209,7 @@ namespace FenmeVex.View
                         if (audioOutDeviceList[i].audioDevInfo.bCommunicationsRole == true)
                         {
                             mAppSettngsInfo.audioOutID = audioOutDeviceList[i].symbolicLink;
-                            mChooseDevParam.devType = MediaDevTypeManaged.MediaDevTypeManaged_AudioRenderer;
+                            mChooseDevParam.devType = MediaDevTypeManaged.MEDIA_DEV_AUDIO_OUT;
                             mChooseDevParam.symbolicLink = audioOutDeviceList[i].symbolicLink;
                             NemoServiceFactory.getNemoService().ChooseMediaDev(mChooseDevParam);
                             SetAppSettingsInfo();
@@ -227,7 +227,7 @@ namespace FenmeVex.View
         {
             audioInDeviceComboBox.Items.Clear();
 
-            audioInDeviceList = NemoServiceFactory.getNemoService().GetMediaDevList(MediaDevTypeManaged.MediaDevTypeManaged_AudioCapturer);
+            audioInDeviceList = NemoServiceFactory.getNemoService().GetMediaDevList(MediaDevTypeManaged.MEDIA_DEV_AUDIO_IN);
 
             if (audioInDeviceList.Length <= 0)
             {
@@ -276,7 +276,7 @@ namespace FenmeVex.View
         {
             audioOutDeviceComboBox.Items.Clear();
 
-            audioOutDeviceList = NemoServiceFactory.getNemoService().GetMediaDevList(MediaDevTypeManaged.MediaDevTypeManaged_AudioRenderer);
+            audioOutDeviceList = NemoServiceFactory.getNemoService().GetMediaDevList(MediaDevTypeManaged.MEDIA_DEV_AUDIO_OUT);
 
             if (audioOutDeviceList.Length <= 0)
             {
@@ -333,7 +333,7 @@ namespace FenmeVex.View
             // length.
             if (bInSelectIndex <= audioInDeviceList.Length)
             {
-                mChooseDevParam.devType = MediaDevTypeManaged.MediaDevTypeManaged_AudioCapturer;
+                mChooseDevParam.devType = MediaDevTypeManaged.MEDIA_DEV_AUDIO_IN;
                 mChooseDevParam.symbolicLink = audioInDeviceList[bInSelectIndex].symbolicLink;
                 NemoServiceFactory.getNemoService().ChooseMediaDev(mChooseDevParam);
                 mAppSettngsInfo.audioInID = audioInDeviceList[bInSelectIndex].symbolicLink;
@@ -353,7 +353,7 @@ namespace FenmeVex.View
 
             if (bOutSelectIndex <= audioOutDeviceList.Length)
             {
-                mChooseDevParam.devType = MediaDevTypeManaged.MediaDevTypeManaged_AudioRenderer;
+                mChooseDevParam.devType = MediaDevTypeManaged.MEDIA_DEV_AUDIO_OUT;
                 mChooseDevParam.symbolicLink = audioOutDeviceList[bOutSelectIndex].symbolicLink;
                 NemoServiceFactory.getNemoService().ChooseMediaDev(mChooseDevParam);
 

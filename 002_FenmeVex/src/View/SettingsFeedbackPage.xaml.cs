@@ -1,5 +1,4 @@
 using log4net;
-using FenmeVex.Interfaces;
 using FenmeVex.ViewModel;
 using VellaLix.Module.RestAPI;
 using VellaLix.Service;

@@ -92,7 +92,7 @@ namespace FenmeVex.View
         /// </summary>
         public void onRestCheckRegisterFormatResult(RestAPIResults result)
         {
-            if (result == RestAPIResults.Success)
+            if (result == RestAPIResults.REST_API_SUCCESS)
             {
                 NemoServiceFactory.getNemoService().restBindEmail(tbEmail.Text);
                 verifiedStatusTB.Text = (string)Application.Current.FindResource("generalNotVerified");
@@ -108,7 +108,7 @@ namespace FenmeVex.View
 
         public void onRestBindEmailResult(RestAPIResults result)
         {
-            if (result == RestAPIResults.Success)
+            if (result == RestAPIResults.REST_API_SUCCESS)
             {
                 // The profile email is updated only after the server accepts the binding.
                 mUserProfile.email = tbEmail.Text;
@@ -121,7 +121,7 @@ namespace FenmeVex.View
             }
 
             // Other failures leave the hint unchanged.
-            if (result == RestAPIResults.EmailAlreadyExists)
+            if (result == RestAPIResults.REST_API_VERIFICATION_EMAIL_EXIST)
             {
                 emailInputErrorHint.Text = (string)Application.Current.FindResource("TBEmailExistErrorHint");
             }

@@ -1,5 +1,4 @@
 using log4net;
-using FenmeVex.Interfaces;
 using FenmeVex.ViewModel;
 using VellaLix.Module.RestAPI;
 using VellaLix.Service;
@@ -13,7 +12,6 @@ using WinRTCSDK;
 using VellaLix.Service.Types;
 using System.Windows.Threading;
 using System.Web;
-using VellaLix.Service.helper;
 
 namespace FenmeVex.View
 {
@@ -34,7 +32,7 @@ namespace FenmeVex.View
         public SettingsVideoSetPage()
         {
             InitializeComponent();
-            videoInDeviceList = NemoServiceFactory.getNemoService().GetMediaDevList(MediaDevTypeManaged.VIDEO_IN);
+            videoInDeviceList = NemoServiceFactory.getNemoService().GetMediaDevList(MediaDevTypeManaged.MEDIA_DEV_VIDEO_IN);
             if (videoInDeviceList.Length <= 0)
             {
                 DataManager.GetInstance().NoCameraAvailable = true;
@@ -58,7 +56,7 @@ namespace FenmeVex.View
             // Detach the previous child first so a stale video element is never left in the border
             // when the camera list changed.
             LocalCameraBd.Child = null;
-            videoInDeviceList = NemoServiceFactory.getNemoService().GetMediaDevList(MediaDevTypeManaged.VIDEO_IN);
+            videoInDeviceList = NemoServiceFactory.getNemoService().GetMediaDevList(MediaDevTypeManaged.MEDIA_DEV_VIDEO_IN);
             if (videoInDeviceList.Length <= 0)
             {
                 Image img = new Image();
@@ -69,14 +67,14 @@ namespace FenmeVex.View
             {
                 log.Info("---video elemt--- DrawCameraVideoLayout");
                 ChooseDevParamManaged chooseParam = new ChooseDevParamManaged();
-                chooseParam.devType = MediaDevTypeManaged.VIDEO_IN;
+                chooseParam.devType = MediaDevTypeManaged.MEDIA_DEV_VIDEO_IN;
                 // Passes the saved ID as it stands, even if that camera is gone;
                 // CheckVideoInDevice is what falls back to the first device.
                 chooseParam.symbolicLink = mAppSettngsInfo.videoInID;
-                chooseParam.vidCapOrdinal = VideoCaptureOrdinalManaged.PRIMARY;
+                chooseParam.vidCapOrdinal = VideoCaptureOrdinalManaged.CAP_ORDINAL_MAIN;
                 NemoServiceFactory.getNemoService().ChooseMediaDev(chooseParam);
-                NemoServiceFactory.getNemoService().StartCamera(VideoCaptureOrdinalManaged.PRIMARY);
-                FrameworkElement videoElement = NemoServiceFactory.getNemoService().getVideoElement4Camera(VideoCaptureOrdinalManaged.PRIMARY);
+                NemoServiceFactory.getNemoService().StartCamera(VideoCaptureOrdinalManaged.CAP_ORDINAL_MAIN);
+                FrameworkElement videoElement = NemoServiceFactory.getNemoService().getVideoElement4Camera(VideoCaptureOrdinalManaged.CAP_ORDINAL_MAIN);
                 LocalCameraBd.Child = videoElement;
             }
         }
@@ -87,7 +85,7 @@ namespace FenmeVex.View
         /// </summary>
         public void Uninit()
         {
-            NemoServiceFactory.getNemoService().StopCamera(VideoCaptureOrdinalManaged.PRIMARY);
+            NemoServiceFactory.getNemoService().StopCamera(VideoCaptureOrdinalManaged.CAP_ORDINAL_MAIN);
 
             LocalCameraBd.Child = null;
         }
@@ -107,11 +105,11 @@ namespace FenmeVex.View
         {
             mAppSettngsInfo = AppUIState.getIntance().AppSettingsInfo;
             log.Info("onMediaDeviceChanged type: " + type + ", evt:" + evt);
-            if (type != MediaDevTypeManaged.VIDEO_IN)
+            if (type != MediaDevTypeManaged.MEDIA_DEV_VIDEO_IN)
             {
                 return;
             }
-            if (evt == MediaDevEventManaged.REMOVE_DEVICE)
+            if (evt == MediaDevEventManaged.MEDIA_DEV_REMOVED)
             {
                 mAppSettngsInfo.videoInID = string.Empty;
 
@@ -131,7 +129,7 @@ namespace FenmeVex.View
         /// </summary>
         private void CheckVideoInDevice()
         {
-            videoInDeviceList = NemoServiceFactory.getNemoService().GetMediaDevList(MediaDevTypeManaged.VIDEO_IN);
+            videoInDeviceList = NemoServiceFactory.getNemoService().GetMediaDevList(MediaDevTypeManaged.MEDIA_DEV_VIDEO_IN);
             if (videoInDeviceList.Length <= 0)
             {
                 DataManager.GetInstance().NoCameraAvailable = true;
@@ -148,13 +146,13 @@ namespace FenmeVex.View
                     if (videoInDeviceList[i].symbolicLink.Equals(mAppSettngsInfo.videoInID))
                     {
                         flag = true;
-                        chooseParam.devType = MediaDevTypeManaged.VIDEO_IN;
+                        chooseParam.devType = MediaDevTypeManaged.MEDIA_DEV_VIDEO_IN;
                         chooseParam.symbolicLink = videoInDeviceList[i].symbolicLink;
-                        chooseParam.vidCapOrdinal = VideoCaptureOrdinalManaged.PRIMARY;
+                        chooseParam.vidCapOrdinal = VideoCaptureOrdinalManaged.CAP_ORDINAL_MAIN;
                         NemoServiceFactory.getNemoService().ChooseMediaDev(chooseParam);
                         if (AppUIState.getIntance().CameraMuteStatus())
                         {
-                            NemoServiceFactory.getNemoService().StartCamera(VideoCaptureOrdinalManaged.PRIMARY);
+                            NemoServiceFactory.getNemoService().StartCamera(VideoCaptureOrdinalManaged.CAP_ORDINAL_MAIN);
                         }
                         break;
                     }
@@ -164,13 +162,13 @@ namespace FenmeVex.View
                 if (!flag)
                 {
                     mAppSettngsInfo.videoInID = videoInDeviceList[0].symbolicLink;
-                    chooseParam.devType = MediaDevTypeManaged.VIDEO_IN;
+                    chooseParam.devType = MediaDevTypeManaged.MEDIA_DEV_VIDEO_IN;
                     chooseParam.symbolicLink = videoInDeviceList[0].symbolicLink;
-                    chooseParam.vidCapOrdinal = VideoCaptureOrdinalManaged.PRIMARY;
+                    chooseParam.vidCapOrdinal = VideoCaptureOrdinalManaged.CAP_ORDINAL_MAIN;
                     NemoServiceFactory.getNemoService().ChooseMediaDev(chooseParam);
                     if (AppUIState.getIntance().CameraMuteStatus())
                     {
-                        NemoServiceFactory.getNemoService().StartCamera(VideoCaptureOrdinalManaged.PRIMARY);
+                        NemoServiceFactory.getNemoService().StartCamera(VideoCaptureOrdinalManaged.CAP_ORDINAL_MAIN);
                     }
                     SetAppSettingsInfo();
                 }
@@ -184,7 +182,7 @@ namespace FenmeVex.View
         private void InitVideoInDeviceList()
         {
             videoDeviceComboBox.Items.Clear();
-            videoInDeviceList = NemoServiceFactory.getNemoService().GetMediaDevList(MediaDevTypeManaged.VIDEO_IN);
+            videoInDeviceList = NemoServiceFactory.getNemoService().GetMediaDevList(MediaDevTypeManaged.MEDIA_DEV_VIDEO_IN);
             if (videoInDeviceList.Length <= 0)
             {
                 log.Info("InitAudioInDeviceList videoInDeviceList is null");
@@ -226,9 +224,9 @@ namespace FenmeVex.View
             // entries.
             if (selected_item_idx < videoInDeviceList.Length)
             {
-                chooseParam.devType = MediaDevTypeManaged.VIDEO_IN;
+                chooseParam.devType = MediaDevTypeManaged.MEDIA_DEV_VIDEO_IN;
                 chooseParam.symbolicLink = videoInDeviceList[selected_item_idx].symbolicLink;
-                chooseParam.vidCapOrdinal = VideoCaptureOrdinalManaged.PRIMARY;
+                chooseParam.vidCapOrdinal = VideoCaptureOrdinalManaged.CAP_ORDINAL_MAIN;
                 NemoServiceFactory.getNemoService().ChooseMediaDev(chooseParam);
 
                 mAppSettngsInfo.videoInID = videoInDeviceList[selected_item_idx].symbolicLink;
@@ -248,7 +246,7 @@ namespace FenmeVex.View
         private void VideoImageCB_Click(object sender, RoutedEventArgs e)
         {
             // IsChecked.Value assumes a two-state check box; a null value would throw.
-            NemoServiceFactory.getNemoService().SetLocalPreviewFlipping(VideoCaptureOrdinalManaged.PRIMARY, VideoImageCB.IsChecked.Value);
+            NemoServiceFactory.getNemoService().SetLocalPreviewFlipping(VideoCaptureOrdinalManaged.CAP_ORDINAL_MAIN, VideoImageCB.IsChecked.Value);
         }
     }
 }

@@ -7,17 +7,11 @@ using System.Windows.Navigation;
 using System.Windows.Threading;
 using log4net;
 using mshtml;
-using NemoService;
-using WinRTCWarp;
-using WinRTCWarp.Model;
-using WinRTCWarp.Model.Enumeration;
 using System.Net.NetworkInformation;
 using System.Diagnostics;
 using System.Threading;
-using FenmeVex.Global;
 using FenmeVex.View.Common;
 
-using FenmeVex.Util;
 using VellaLix.Utils.Common;
 
 namespace FenmeVex.View

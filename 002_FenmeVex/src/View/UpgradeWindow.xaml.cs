@@ -15,6 +15,7 @@ namespace FenmeVex.View
         public UpgradeWindow()
         {
             InitializeComponent();
+            this.DataContext = new UpgradeViewModel();
         }
 
         /// <summary>
@@ -69,11 +70,12 @@ namespace FenmeVex.View
         }
 
         /// <summary>
-        /// Closed fires after the window is already closing, so Hide here cannot keep it for reuse.
+        /// The caption's close only hides the window, so AppUIState can show it again.
         /// </summary>
-        private void Window_Closed(object sender, EventArgs e)
+        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            Hide();
+            e.Cancel = true;
+            hideWindow();
         }
 
         /// <summary>

@@ -1,8 +1,6 @@
 using log4net;
-using FenmeVex.Component;
 using FenmeVex.ViewModel;
 using VellaLix;
-using VellaLix.Module.Account;
 using VellaLix.Module.RestAPI;
 using VellaLix.Service;
 using VellaLix.Service.Types;
@@ -250,12 +248,10 @@ namespace FenmeVex.View
             if (index >= 0)
             {
                 videoDeviceComboBox.SelectedIndex = 0;
-                for (int i = 0; i < videoInDeviceList.Length; i++)
+                for (int i = 0; i < videoDeviceComboBox.Items.Count; i++)
                 {
-                    // Indexes here count videoInDeviceList, which still includes the excluded
-                    // sharing camera, so they can differ from combo-box positions once that camera
-                    // is skipped.
-                    if (videoInDeviceList[i].symbolicLink.Equals(mAppSettngsInfo.videoInID))
+                    // Indexes here count the combo-box items, which leave out the sharing camera.
+                    if (((CameraListItem)videoDeviceComboBox.Items[i]).DevInfo.symbolicLink.Equals(mAppSettngsInfo.videoInID))
                     {
                         videoDeviceComboBox.SelectedIndex = i;
                         return;
@@ -292,8 +288,8 @@ namespace FenmeVex.View
         }
 
         /// <summary>
-        /// The selected combo-box index is used directly on videoInDeviceList, which also holds the
-        /// camera left out of the combo box.
+        /// The device is taken from the selected item, since the combo box leaves out the sharing
+        /// camera that videoInDeviceList still holds.
         /// </summary>
         private void videoDeviceComboBox_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
         {
@@ -302,7 +298,7 @@ namespace FenmeVex.View
                 return;
             if (index <= videoInDeviceList.Length)
             {
-                mAppSettngsInfo.videoInID = videoInDeviceList[index].symbolicLink;
+                mAppSettngsInfo.videoInID = ((CameraListItem)videoDeviceComboBox.SelectedItem).DevInfo.symbolicLink;
             }
         }
 
@@ -319,7 +315,7 @@ namespace FenmeVex.View
             {
                 param.devType = MediaDevTypeManaged.MEDIA_DEV_VIDEO_IN;
                 param.symbolicLink = mAppSettngsInfo.videoInID;
-                param.vidCapOrdinal = VideoCaptureOrdinalManaged.VID_CAP_ORDINAL_MAIN;
+                param.vidCapOrdinal = VideoCaptureOrdinalManaged.CAP_ORDINAL_MAIN;
                 NemoServiceFactory.getNemoService().ChooseMediaDev(param);
             }
             if (mAppSettngsInfo.audioInID != string.Empty)

@@ -1,6 +1,5 @@
 using log4net;
 using FenmeVex.ViewModel;
-using VellaLix.Model;
 using VellaLix.Module.WebSocket;
 using VellaLix.Service;
 using System;

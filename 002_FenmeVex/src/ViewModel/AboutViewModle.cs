@@ -1,11 +1,9 @@
 using VellaLix;
-using VellaLix.Model;
 using VellaLix.Utils.Common;
 using System;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using FenmeVex.Properties;
 
 namespace FenmeVex.ViewModel
 {

@@ -1,12 +1,8 @@
-using FenmeVex.Views;
 using VellaLix;
-using VellaLix.Service.Logic;
 using VellaLix.Service.Types;
 using System;
 using System.Windows;
 using System.Windows.Media.Imaging;
-using FenmeVex.Properties;
-using VellaLix.Model;
 
 
 namespace FenmeVex.ViewModel

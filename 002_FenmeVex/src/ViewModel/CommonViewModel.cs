@@ -1,27 +1,9 @@
-using AxWMPLib;
-using CCPComLib;
-using CCPVideoLib;
 using log4net;
 using Microsoft.Win32;
 using FenmeVex.View;
-using FenmeVex.Main.View.тND;
-using FenmeVex.Main.ViewModel;
-using FenmeVex.Util;
-using VellaLix.Model;
-using VellaLix.Model.Dto;
-using VellaLix.NemoCCP;
-using VellaLix.NemoCCP.Conf;
-using VellaLix.NemoCCP.Messaging;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using UPG;
-using 会议控件;
-using VellaLix.DataManager;
-using FenmeVex.Main.View.тND.Dialog;
-using FenmeVex.Util.Linux;
-using VellaLix.DataManager.DataModel;
-using AxVideoPortLib;
 
 namespace FenmeVex.ViewModel
 {

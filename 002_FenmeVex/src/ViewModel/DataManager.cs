@@ -1065,7 +1065,7 @@ namespace FenmeVex.ViewModel
         log.Error("onCallUrlInfo info is null, err: " + err);
         CallState = UserCallState.CAllStateFailToGetUrl;
 
-        if (AppUIState.getIntance().CallSessionMode == UICallSessionMode.NemoLive)
+        if (AppUIState.getIntance().CallSessionMode == UICallSessionMode.GalvelioLive)
         {
           AppUIState.getIntance().OpenMainControlWindow();
         }
@@ -1132,7 +1132,7 @@ namespace FenmeVex.ViewModel
 
      
         // A live id is passed only when a live session is being started.
-        if (AppUIState.getIntance().CallSessionMode == UICallSessionMode.NemoLive && 
+        if (AppUIState.getIntance().CallSessionMode == UICallSessionMode.GalvelioLive && 
           AppUIState.getIntance().LiveAction.Equals("start"))
         {
           liveId = AppUIState.getIntance().NemoLiveId;

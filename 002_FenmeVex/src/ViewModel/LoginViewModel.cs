@@ -4,7 +4,6 @@ using VellaLix.Service;
 using VellaLix.Service.Types;
 using VellaLix.Utils.Common;
 using FenmeVex.View;
-using VellaLix.Utils.Print;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -672,10 +671,11 @@ namespace FenmeVex.ViewModel
             //insert cur user
             foreach (UserLoginInfo info in this.UsersInfo)
             {
-                // The database is rebuilt from the in-memory list after the clear, writing only
-                // the fields set here for each remaining entry.
+                // The database is rebuilt from the in-memory list after the clear, keeping each
+                // remaining entry's login date so the newest-first order survives.
                 DBLoginUserInfo newInfo = new DBLoginUserInfo();
                 newInfo.userID = info.Name;
+                newInfo.date = info.LoginDate;
                 newInfo.autoLogin = info.AutoLogin;
                 newInfo.storePassword = info.StorePassword;
 

@@ -7,6 +7,10 @@ namespace FenmeVex.ViewModel
     public enum UILayoutContentRecvMode
     {
         /**
+         *未设置：尚未选择接收方式
+         */
+        ModeUnknow = -1,
+        /**
          *方式1：多画面模式，优先接收双流
          */
         MULTI_PIC_CONTENT_HIGH_PRIORITY = 0,

@@ -5,7 +5,6 @@ using System.Reflection;
 using log4net;
 using VellaLix.Utils.Common;
 using VellaLix.Utils.http;
-using VellaLix.Utils.Xip;
 using VellaLix.Service.Types;
 using ICSharpCode.SharpZipLib.Zip;
 using VellaLix.Module.RestAPI;
@@ -70,7 +69,7 @@ namespace VellaLix.Module.Log
             mCallbacks = callbacks;
             mHandler = new Handler("LogMgrThread");
             IsLogServerValid = false;
-            if (winClientType == WinDeviceType.WIN_DEVICE_TYPE_BRUCE)
+            if (winClientType == WinDeviceType.BRUCE)
             {
                 STR_CLIENT_TYPE = "Bruce";
             }
@@ -95,13 +94,13 @@ namespace VellaLix.Module.Log
         }
 
         /// <summary>
-        /// The flag is set only after startZipUploadLogs returns. The result callback is
-        /// asynchronous, so it reads the flag of this request and not the one before it.
+        /// The flag is set before startZipUploadLogs starts the post, so the result callback reads
+        /// the flag of this request.
         /// </summary>
         private void doUpload(string comment, bool fromConsole)
         {
-            startZipUploadLogs(comment);
             uploadFromNconsole = fromConsole;
+            startZipUploadLogs(comment);
         }
 
         /// <summary>
@@ -202,15 +201,15 @@ namespace VellaLix.Module.Log
         }
 
         /// <summary>
-        /// A zip left over from an earlier attempt takes priority and is sent as it is, even when
-        /// the log server is not valid. New logs are packed only when no leftover zip exists.
+        /// A zip left over from an earlier attempt takes priority and is sent as it is, once the
+        /// log server is valid. New logs are packed only when no leftover zip exists.
         /// </summary>
         public void startZipUploadLogs(String comments)
         {
             try
             {
                 this.comments = comments;
-                if (Directory.Exists(STR_LOG_UPLOAD_FOLDER) && File.Exists(STR_LOG_UPLOAD_ZIP_PATH))
+                if (IsLogServerValid && Directory.Exists(STR_LOG_UPLOAD_FOLDER) && File.Exists(STR_LOG_UPLOAD_ZIP_PATH))
                 {
                     startSendCommands(comments, true, true,false);
                     log.Info("upload pending zip file to server");

@@ -40,9 +40,9 @@ namespace VellaLix.Module.RestAPI
             this.mCustomerKey = "";
             this.mUrlDeviceType = "";
             this.mDeviceType = deviceType;
-            // ZALROMEX uses its own login prefix and device type 7; every other device type uses
+            // BRUCE uses its own login prefix and device type 7; every other device type uses
             // 5. Only login paths differ; mPathPrefix is the same in both branches.
-            if (deviceType == VellaLix.Service.Types.WinDeviceType.ZALROMEX)
+            if (deviceType == VellaLix.Service.Types.WinDeviceType.BRUCE)
             {
                 this.mLoginPathPrefix = "/api/rest/v3/bruce/";
                 this.mPathPrefix = "/api/rest/v3/en/";
@@ -214,9 +214,9 @@ namespace VellaLix.Module.RestAPI
 
         public Uri getLogin()
         {
-            if (this.mDeviceType == VellaLix.Service.Types.WinDeviceType.ZALROMEX)
+            if (this.mDeviceType == VellaLix.Service.Types.WinDeviceType.BRUCE)
             {
-                // ZALROMEX posts to "loginv2" under its own prefix; the others post to "login"
+                // BRUCE posts to "loginv2" under its own prefix; the others post to "login"
                 // under the shared prefix.
                 return this.httpUri(this.mServer, this.mLoginPathPrefix + "loginv2", null, null);
             }
@@ -381,9 +381,9 @@ namespace VellaLix.Module.RestAPI
 
         public Uri getVersion(string platform, string queryStr)
         {
-            if (this.mDeviceType == VellaLix.Service.Types.WinDeviceType.ZALROMEX)
+            if (this.mDeviceType == VellaLix.Service.Types.WinDeviceType.BRUCE)
             {
-                // ZALROMEX identifies itself by serial number through queryStr. Other device types
+                // BRUCE identifies itself by serial number through queryStr. Other device types
                 // send the customer key and ignore queryStr.
                 return this.httpUri(this.mServer, "/api/rest/version", "platform=" + platform + "&type=" + GlobalDefs.UpgradeType + "&sn=" + queryStr, null);
             }
@@ -552,9 +552,9 @@ namespace VellaLix.Module.RestAPI
         public Uri getValidatePwd()
         {
             string param;
-            if (this.mDeviceType == VellaLix.Service.Types.WinDeviceType.ZALROMEX)
+            if (this.mDeviceType == VellaLix.Service.Types.WinDeviceType.BRUCE)
             {
-                // Only ZALROMEX adds deviceType=7; other device types send the security key alone.
+                // Only BRUCE adds deviceType=7; other device types send the security key alone.
                 param = string.Format("securityKey={0}&deviceType={1}", this.mSecureKey, "7");
                 return this.httpUri(this.mServer, this.mPathPrefix + "cloudmeeting/validation", param, null);
             }
@@ -752,10 +752,10 @@ namespace VellaLix.Module.RestAPI
         {
             string path;
             string param;
-            if (this.mDeviceType == VellaLix.Service.Types.WinDeviceType.ZALROMEX)
+            if (this.mDeviceType == VellaLix.Service.Types.WinDeviceType.BRUCE)
             {
-                // The di value joins the user id with "@BRUCE" for ZALROMEX and "@DESK" otherwise.
-                // ZALROMEX also adds deviceType=7. The hand-up, hand-down and mute builders share
+                // The di value joins the user id with "@BRUCE" for BRUCE and "@DESK" otherwise.
+                // BRUCE also adds deviceType=7. The hand-up, hand-down and mute builders share
                 // this pattern.
                 path = "/api/rest/v2/page/handup?meetingId={0}&di={1}@BRUCE&securityKey={2}&deviceType={3}";
                 param = string.Format(path, new object[]
@@ -776,7 +776,7 @@ namespace VellaLix.Module.RestAPI
         {
             string path;
             string param;
-            if (this.mDeviceType == VellaLix.Service.Types.WinDeviceType.ZALROMEX)
+            if (this.mDeviceType == VellaLix.Service.Types.WinDeviceType.BRUCE)
             {
                 path = "/api/rest/v2/page/handdown?meetingId={0}&di={1}@BRUCE&securityKey={2}&deviceType={3}";
                 param = string.Format(path, new object[]
@@ -797,7 +797,7 @@ namespace VellaLix.Module.RestAPI
         {
             string path;
             string param;
-            if (this.mDeviceType == VellaLix.Service.Types.WinDeviceType.ZALROMEX)
+            if (this.mDeviceType == VellaLix.Service.Types.WinDeviceType.BRUCE)
             {
                 path = "/api/rest/v2/page/mute?meetingId={0}&di={1}@BRUCE&securityKey={2}&deviceType={3}";
                 param = string.Format(path, new object[]

@@ -438,7 +438,7 @@ namespace FenmeVex.View.Utils
                     int defaultResolution = CustomLayoutAttrVal.VIDEO_DIMENSION_180;
                     LayoutPriorityManaged priority = CustomLayoutAttrVal.LAYOUT_PRIORITY_NORMAL;
                     VideoQualityManaged quality = CustomLayoutAttrVal.VQ_PR_LOW;
-                    if (DataManager.GetInstance().ContentRecvLayoutMode == UILayoutContentRecvMode.ONE_PIC_ACTIVE_SPEAKER)
+                    if (DataManager.GetInstance().ContentRecvLayoutMode == UILayoutContentRecvMode.MULTI_PIC_CONTENT_HIGH_PRIORITY)
                     {
                         if (this.mRosterInfo.contentSenderPid > 0)
                         {

@@ -1,0 +1,7 @@
+namespace VellaLix.Module.ContentMgr
+{
+    public interface IContentSenderCabllbacks
+    {
+        void onContentSendLargeDelayDetected(long sendDelay);
+    }
+}

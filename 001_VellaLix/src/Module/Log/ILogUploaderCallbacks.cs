@@ -1,0 +1,7 @@
+namespace VellaLix.Module.Log
+{
+    public interface ILogUploaderCallbacks
+    {
+        void onLogUploadResult(bool result, int errorCode);
+    }
+}

@@ -1,0 +1,28 @@
+namespace VellaLix.Module.RestAPI
+{
+    /// <summary>
+    /// Outcome of a REST call as the callbacks report it. RestAPI maps the server's errorCode to
+    /// these values; a call without any answer is REST_API_NETWORK_ERROR, any other failure
+    /// REST_API_UNKNOWN_ERROR.
+    /// </summary>
+    public enum RestAPIResults
+    {
+        REST_API_SUCCESS,
+        REST_API_ERROR_LOGIN_NAME_PASSWORD_WRONG,
+        REST_API_ERROR_LOGIN_USER_NO_EXIST,
+        REST_API_PERMISSIONDENIED,
+        REST_API_OPERATE_FREQUENTLY,
+        REST_API_LOCAL_ATTEMPTS,
+        REST_API_USER_NOT_ACTIVE,
+        REST_API_ERROR_CONTROL_PARA,
+        REST_API_VERIFICATION_CODE_ERROR_TELEPHONE_NUMBER_NULL,
+        REST_API_VERIFICATION_CODE_ERROR_ALREADY_EXISTED,
+        REST_API_VERIFICATION_CODE_ERROR_AREA_CODE_NULL,
+        REST_API_VERIFICATION_CODE_ERROR_NOT_REGISTERED,
+        REST_API_VERIFICATION_CODE_ERROR_REACH_MAX_TIMES,
+        REST_API_VERIFICATION_CODE_ERROR_SEND_FAILED,
+        REST_API_VERIFICATION_EMAIL_EXIST,
+        REST_API_NETWORK_ERROR,
+        REST_API_UNKNOWN_ERROR
+    }
+}

@@ -1,0 +1,489 @@
+// Stands in for the meeting cloud, which can't be had here: answers the REST paths the client's
+// RestUris builds, from the in-memory CloudState. Push.Map adds the push and whiteboard channels.
+// Run: dotnet CloudServer.dll --urls https://127.0.0.1:18443 (certificate from the
+// ASPNETCORE_Kestrel__Certificates__Default__Path/KeyPath environment variables).
+using System.Text.Json.Nodes;
+
+var builder = WebApplication.CreateBuilder(args);
+var app = builder.Build();
+var state = new CloudState(Path.Combine(AppContext.BaseDirectory, "seed.json"));
+app.UseWebSockets();
+
+const string P = "/api/rest/v3/en/";
+
+// Runs a handler under the state lock; a CloudError becomes {errorCode, userMessage} with its status.
+IResult Run(Func<object> handler)
+{
+    lock (state)
+    {
+        try
+        {
+            object result = handler();
+            return result as IResult ?? Results.Json(result);
+        }
+        catch (CloudError e)
+        {
+            return Results.Json(new { errorCode = e.Code, userMessage = e.Message }, statusCode: e.Status);
+        }
+    }
+}
+
+async Task<JsonObject> Body(HttpRequest request)
+{
+    string text = await new StreamReader(request.Body).ReadToEndAsync();
+    return string.IsNullOrWhiteSpace(text) ? new JsonObject() : JsonNode.Parse(text).AsObject();
+}
+
+string Str(JsonObject o, string name) => o[name]?.ToString() ?? "";
+int Port(HttpRequest request) => request.Host.Port ?? request.HttpContext.Connection.LocalPort;
+
+object LoginReply(Account a, string key) => new
+{
+    id = a.Id,
+    userProfile = new { id = a.Id, displayName = a.DisplayName, cellPhone = "86-" + a.Login, email = a.Email, profilePicture = "", roundPicture = "", validate = false },
+    userDevice = new { id = a.DeviceId, displayName = a.DeviceName },
+    securityKey = key,
+    resolution = state.Media["resolution"]?.ToString(),
+    frameRate = (int)state.Media["frameRate"],
+    rxResolution = state.Media["rxResolution"]?.ToString(),
+    rxFrameRate = (int)state.Media["rxFrameRate"],
+    nemoNumber = a.Number,
+    userInEnterprise = true
+};
+
+object UserLogin(JsonObject body)
+{
+    var account = state.CheckPassword(Str(body, "account"), Str(body, "password"));
+    return LoginReply(account, state.IssueKey("user", account.Id, account.DisplayName));
+}
+
+app.MapGet("/", () => "meeting cloud stand-in");
+
+// ---- login and logout
+app.MapPost(P + "login", async (HttpRequest r) => { var b = await Body(r); return Run(() => UserLogin(b)); });
+app.MapPost("/api/rest/v3/bruce/loginv2", async (HttpRequest r) =>
+{
+    var b = await Body(r);
+    return Run(() =>
+    {
+        if (Str(b, "account") != "")
+        {
+            return UserLogin(b);
+        }
+        var device = state.RoomDevices.FirstOrDefault(d => d.Sn == Str(b, "deviceSn") && string.Equals(d.Model, Str(b, "model"), StringComparison.OrdinalIgnoreCase))
+            ?? throw new CloudError(400, CloudState.USER_NO_EXIST, "unknown device");
+        string key = state.IssueKey("device", device.Id, device.DisplayName);
+        return new { securityKey = key, sn = device.Sn, number = device.Number, id = device.Id, name = device.DisplayName };
+    });
+});
+app.MapPost(P + "anonymous/login", async (HttpRequest r) =>
+{
+    var b = await Body(r);
+    return Run(() =>
+    {
+        string name = Str(b, "deviceDisplayName");
+        if (name == "")
+        {
+            throw new CloudError(400, CloudState.BAD_PARAMETER, "display name missing");
+        }
+        long id = state.NewId();
+        string key = state.IssueKey("guest", id, name);
+        return new
+        {
+            id,
+            userProfile = new { id, displayName = name, cellPhone = "", email = "", profilePicture = "", roundPicture = "", validate = false },
+            userDevice = new { id, displayName = name },
+            securityKey = key,
+            userInEnterprise = false
+        };
+    });
+});
+IResult Logout(HttpRequest r, long uid) => Run(() =>
+{
+    var session = state.Auth(r);
+    if (session.Id != uid)
+    {
+        throw new CloudError(403, CloudState.PERMISSION_DENIED, "not your session");
+    }
+    state.Sessions.Remove(r.Query["securityKey"]);
+    return new { };
+});
+app.MapPost(P + "{uid:long}/logout", (HttpRequest r, long uid) => Logout(r, uid));
+app.MapPost(P + "sdk/{uid:long}/logout", (HttpRequest r, long uid) => Logout(r, uid));
+
+// ---- what a login fetches
+app.MapGet(P + "getServerConfig", (HttpRequest r) => Run(() =>
+{
+    state.Auth(r);
+    int port = Port(r);
+    string https = "https://localhost:" + port, page = https + "/page/";
+    return new
+    {
+        accessServer = "wss://localhost:" + port, logServer = https, contentSourceServer = https, vodUpload = https, aiUpload = https,
+        albumServerClearPrefix = https + "/album/", vodBrokerHost = https, semanticServer = https,
+        conferenceControlUrl = page + "control", shareCenterUrl = page + "share", pcclientLiveEntryUrl = page + "live/",
+        pcScheduledMeetingUrl = page + "schedule?", pcEditScheduledMeetingUrl = page + "schedule/edit?", pcJoinMeetingUrl = page + "join?",
+        pcInviteMeetingUrl = page + "invite?", pcHostMeetingUrl = page + "host?", pcEditLiveUrl = page + "live/edit?",
+        pcCalendarUrl = page + "calendar?", pcMeetingDetailUrl = page + "meeting?",
+        netTestServer = new { ip = "127.0.0.1", port }
+    };
+}));
+Account OwnAccount(HttpRequest r, long uid)
+{
+    var account = state.AccountOf(state.Auth(r));
+    return account.Id == uid ? account : throw new CloudError(403, CloudState.PERMISSION_DENIED, "not your account");
+}
+app.MapGet(P + "user/{uid:long}/nemos", (HttpRequest r, long uid) => Run(() =>
+{
+    var a = OwnAccount(r, uid);
+    return new[] { new { id = a.DeviceId, displayName = a.DeviceName } };
+}));
+app.MapGet(P + "user/{uid:long}/cloudMeetingRooms", (HttpRequest r, long uid) => Run(() =>
+    state.Rooms.Where(room => room.OwnerId == OwnAccount(r, uid).Id).Select(room => new
+    {
+        id = room.Id, meetingNumber = room.Number, password = room.Password, displayName = room.DisplayName,
+        meetingControlPassword = room.MeetingControlPassword, autoMute = room.AutoMute
+    }).ToList()));
+app.MapGet(P + "device/{did:long}/nemo_number", (HttpRequest r, long did) => Run(() =>
+{
+    state.Auth(r);
+    return (object)state.Accounts.FirstOrDefault(a => a.DeviceId == did)?.Number
+        ?? state.RoomDevices.FirstOrDefault(d => d.Id == did)?.Number
+        ?? throw new CloudError(404, CloudState.NOT_FOUND, "unknown device");
+}));
+void CheckDevice(HttpRequest r, long did)
+{
+    var session = state.Auth(r);
+    long own = session.Kind == "user" ? state.AccountOf(session).DeviceId : session.Id;
+    if (own != did)
+    {
+        throw new CloudError(403, CloudState.PERMISSION_DENIED, "not your device");
+    }
+}
+app.MapGet(P + "device/{did:long}/configs", (HttpRequest r, long did) => Run(() => { CheckDevice(r, did); return state.DeviceConfig(did); }));
+app.MapPut(P + "device/{did:long}/configs", async (HttpRequest r, long did) =>
+{
+    var b = await Body(r);
+    return Run(() =>
+    {
+        CheckDevice(r, did);
+        var config = state.DeviceConfig(did)["config"].AsObject();
+        var values = b["config"] as JsonObject ?? b;
+        foreach (var (name, value) in values.ToList())
+        {
+            config[name] = value?.DeepClone();
+        }
+        return new { };
+    });
+});
+app.MapGet(P + "clientcustomization", (HttpRequest r) => Run(() =>
+    state.CustomConfigs.TryGetValue(r.Query["customizedkey"].ToString(), out var config) ? config
+        : throw new CloudError(404, CloudState.NOT_FOUND, "unknown customer key")));
+
+// ---- before a call
+app.MapGet(P + "callUrlInfoV2", (HttpRequest r) => Run(() => { state.Auth(r); return state.CallUrlInfo(r.Query["number"]); }));
+app.MapGet(P + "sdk/callUrlInfo", (HttpRequest r) => Run(() => { state.Auth(r); return state.CallUrlInfo(r.Query["number"]); }));
+app.MapGet(P + "meetingrooms/{code}/callUrlInfo", (HttpRequest r, string code) => Run(() =>
+{
+    state.Auth(r);
+    return state.ShareCodes.TryGetValue(code, out var number) ? state.CallUrlInfo(number)
+        : throw new CloudError(404, CloudState.NOT_FOUND, "unknown share code");
+}));
+app.MapPost(P + "cloudmeeting/validation", async (HttpRequest r) =>
+{
+    var b = await Body(r);
+    return Run(() =>
+    {
+        state.Auth(r);
+        var room = state.FindRoom(Str(b, "meetingNumber")) ?? throw new CloudError(404, CloudState.NOT_FOUND, "unknown meeting");
+        if (room.Password != "" && room.Password != Str(b, "password"))
+        {
+            throw new CloudError(400, CloudState.PASSWORD_WRONG, "wrong meeting password");
+        }
+        return new { };
+    });
+});
+
+// ---- account
+app.MapPut(P + "password/", async (HttpRequest r) =>
+{
+    var b = await Body(r);
+    return Run(() =>
+    {
+        string login = Str(b, "account"), code = Str(b, "verificationCode");
+        Account account;
+        if (code != "")
+        {
+            account = state.FindAccount(login) ?? throw new CloudError(400, CloudState.USER_NO_EXIST, "no such user");
+            state.CheckCode("resetpwd", login, code);
+        }
+        else
+        {
+            account = state.CheckPassword(login, Str(b, "password"));
+        }
+        if (Str(b, "newPassword") == "")
+        {
+            throw new CloudError(400, CloudState.BAD_PARAMETER, "new password missing");
+        }
+        account.Password = Str(b, "newPassword");
+        return new { };
+    });
+});
+app.MapPost(P + "verificationCode", async (HttpRequest r) =>
+{
+    var b = await Body(r);
+    return Run(() =>
+    {
+        string phone = Str(b, "phone"), action = r.Query["action"];
+        if (phone == "")
+        {
+            throw new CloudError(400, CloudState.PHONE_EMPTY, "phone missing");
+        }
+        bool known = state.FindAccount(phone) != null;
+        if (action == "register" && known)
+        {
+            throw new CloudError(400, CloudState.ALREADY_EXISTS, "already registered");
+        }
+        if (action == "resetpwd" && !known)
+        {
+            throw new CloudError(400, CloudState.NOT_REGISTERED, "not registered");
+        }
+        state.IssueCode(action, phone);
+        return new { };
+    });
+});
+app.MapGet(P + "verificationCode", (HttpRequest r) => Run(() =>
+{
+    state.CheckCode(r.Query["action"], r.Query["phone"], r.Query["verificationCode"]);
+    return new { };
+}));
+app.MapPost(P + "register", async (HttpRequest r) =>
+{
+    var b = await Body(r);
+    return Run(() =>
+    {
+        string phone = Str(b, "loginIdentifier"), name = b["user"] is JsonObject u ? Str(u, "displayName") : "";
+        if (phone == "" || name == "" || Str(b, "password") == "")
+        {
+            throw new CloudError(400, CloudState.BAD_PARAMETER, "missing field");
+        }
+        if (state.FindAccount(phone) != null)
+        {
+            throw new CloudError(400, CloudState.ALREADY_EXISTS, "already registered");
+        }
+        state.CheckCode("register", phone, Str(b, "verificationCode"));
+        long id = state.NewId();
+        var room = new Room { Id = state.NewId().ToString(), Number = "91" + id.ToString("D5"), DisplayName = name + "'s room", OwnerId = id };
+        state.Rooms.Add(room);
+        state.Accounts.Add(new Account
+        {
+            Id = id, Login = phone, Password = Str(b, "password"), DisplayName = name, Number = "81" + id.ToString("D5"),
+            DeviceId = state.NewId(), DeviceName = name, Email = Str(b, "email"), Room = room
+        });
+        return new { };
+    });
+});
+app.MapPost(P + "email/bind", async (HttpRequest r) =>
+{
+    var b = await Body(r);
+    return Run(() =>
+    {
+        var account = state.AccountOf(state.Auth(r));
+        string mail = Str(b, "mail");
+        if (!mail.Contains('@'))
+        {
+            throw new CloudError(400, CloudState.BAD_PARAMETER, "not an email");
+        }
+        if (state.Accounts.Any(a => a != account && a.Email == mail))
+        {
+            throw new CloudError(400, CloudState.EMAIL_EXISTS, "email in use");
+        }
+        account.Email = mail;
+        return new { };
+    });
+});
+app.MapGet(P + "account/info/validate", (HttpRequest r) => Run(() =>
+{
+    // type 0: a Base64 email (a "+" may arrive as a space); type 1: a phone number.
+    string type = r.Query["type"], value = r.Query["validate"].ToString().Replace(' ', '+');
+    if (type == "0")
+    {
+        string mail;
+        try { mail = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(value)); }
+        catch (FormatException) { throw new CloudError(400, CloudState.BAD_PARAMETER, "not Base64"); }
+        if (!System.Text.RegularExpressions.Regex.IsMatch(mail, @"^[^@\s]+@[^@\s]+\.[^@\s]+$"))
+        {
+            throw new CloudError(400, CloudState.BAD_PARAMETER, "not an email");
+        }
+        return state.Accounts.Any(a => a.Email == mail) ? throw new CloudError(400, CloudState.EMAIL_EXISTS, "email in use") : new { };
+    }
+    if (type == "1")
+    {
+        return state.FindAccount(value) != null ? throw new CloudError(400, CloudState.ALREADY_EXISTS, "phone in use") : new { };
+    }
+    throw new CloudError(400, CloudState.BAD_PARAMETER, "unknown type");
+}));
+app.MapPut(P + "userDevice", async (HttpRequest r) =>
+{
+    var b = await Body(r);
+    return Run(() =>
+    {
+        var account = state.AccountOf(state.Auth(r));
+        if (Str(b, "displayName") == "")
+        {
+            throw new CloudError(400, CloudState.BAD_PARAMETER, "display name missing");
+        }
+        account.DeviceName = Str(b, "displayName");
+        return new { };
+    });
+});
+app.MapPut(P + "cloudMeetingRooms/{id}", async (HttpRequest r, string id) =>
+{
+    var b = await Body(r);
+    return Run(() =>
+    {
+        var account = state.AccountOf(state.Auth(r));
+        var room = state.Rooms.FirstOrDefault(x => x.Id == id) ?? throw new CloudError(404, CloudState.NOT_FOUND, "unknown room");
+        if (room.OwnerId != account.Id)
+        {
+            throw new CloudError(403, CloudState.PERMISSION_DENIED, "not your room");
+        }
+        room.Password = Str(b, "password");
+        room.DisplayName = Str(b, "displayName") == "" ? room.DisplayName : Str(b, "displayName");
+        room.MeetingControlPassword = Str(b, "meetingControlPassword");
+        room.AutoMute = (int?)b["autoMute"] ?? room.AutoMute;
+        return new { };
+    });
+});
+
+// ---- data
+app.MapPost(P + "buffet/contacts3", async (HttpRequest r) =>
+{
+    var b = await Body(r);
+    return Run(() =>
+    {
+        state.AccountOf(state.Auth(r));
+        return new
+        {
+            enterprises = new[]
+            {
+                new
+                {
+                    id = state.Enterprise["id"]?.ToString(), vs = state.Accounts.Count, syncType = 0,
+                    admin = new { phone = state.Enterprise["adminPhone"]?.ToString(), name = state.Enterprise["adminName"]?.ToString() },
+                    add = new
+                    {
+                        users = state.Accounts.Select(a => new { id = a.Id.ToString(), uId = a.Id.ToString(), pic = "", cCode = "86", phone = a.Login, name = a.DisplayName, nameCode = a.DisplayName.ToLowerInvariant() }),
+                        nemos = state.RoomDevices.Select(d => new { id = d.Id.ToString(), systemId = d.Sn, number = d.Number, adminName = "", avatar = "", name = d.DisplayName, nameCode = d.DisplayName.ToLowerInvariant(), type = 7, callUri = d.Number + "@HARD" }),
+                        groups = Array.Empty<object>(),
+                        h323s = Array.Empty<object>()
+                    },
+                    remove = new { nemos = Array.Empty<string>(), users = Array.Empty<string>(), groups = Array.Empty<string>() }
+                }
+            }
+        };
+    });
+});
+app.MapGet("/api/rest/crtt2", () => Run(() => new { time = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + state.ClockOffsetMs }));
+app.MapGet("/api/rest/version", (HttpRequest r) => Run(() =>
+    state.Versions.TryGetValue(r.Query["platform"].ToString(), out var version) ? version
+        : throw new CloudError(404, CloudState.NOT_FOUND, "unknown platform")));
+
+// ---- in a meeting
+IResult Hand(HttpRequest r, string hand) => Run(() =>
+{
+    state.Auth(r);
+    string meeting = r.Query["meetingId"];
+    if (state.FindRoom(meeting) == null)
+    {
+        throw new CloudError(404, CloudState.NOT_FOUND, "unknown meeting");
+    }
+    state.Hands[meeting + "/" + r.Query["di"]] = hand;
+    return new { };
+});
+app.MapPost("/api/rest/v2/page/handup", (HttpRequest r) => Hand(r, "up"));
+app.MapPost("/api/rest/v2/page/handdown", (HttpRequest r) => Hand(r, "down"));
+app.MapPost("/api/rest/v2/page/mute", (HttpRequest r) => Hand(r, "muted"));
+app.MapGet(P + "recording/authorization", (HttpRequest r) => Run(() =>
+{
+    var account = state.AccountOf(state.Auth(r));
+    string number = r.Query["confNumber"];
+    var room = state.FindRoom(number) ?? throw new CloudError(404, CloudState.NOT_FOUND, "unknown meeting");
+    return new { authorize = room.OwnerId == account.Id, recordingUrl = "https://localhost:" + Port(r) + "/recordings/" + number };
+}));
+app.MapGet(P + "charge/storage", (HttpRequest r) => Run(() =>
+{
+    var account = state.AccountOf(state.Auth(r));
+    string url = r.Query["recordingUrl"];
+    if (!url.StartsWith("https://localhost:" + Port(r) + "/recordings/"))
+    {
+        throw new CloudError(400, CloudState.BAD_PARAMETER, "not a recording of this cloud");
+    }
+    return new { available = account.StorageUsed < state.StorageTotal, total = state.StorageTotal, used = account.StorageUsed };
+}));
+
+// ---- app SDK
+SdkApp App(HttpRequest r) => state.SdkApps.FirstOrDefault(a => a.ExtId == r.Query["extId"])
+    ?? throw new CloudError(403, CloudState.PERMISSION_DENIED, "unknown extId");
+app.MapPost(P + "sdk/login", async (HttpRequest r) =>
+{
+    var b = await Body(r);
+    return Run(() =>
+    {
+        var user = App(r).Users.FirstOrDefault(u => u.UserName == Str(b, "account")) ?? throw new CloudError(400, CloudState.USER_NO_EXIST, "no such user");
+        if (user.Password != Str(b, "password"))
+        {
+            throw new CloudError(400, CloudState.PASSWORD_WRONG, "wrong password");
+        }
+        string key = state.IssueKey("sdk", user.Id, user.DisplayName);
+        return new
+        {
+            id = user.Id,
+            userProfile = new { id = user.Id, displayName = user.DisplayName, cellPhone = "", email = "", profilePicture = "", roundPicture = "", validate = false },
+            userDevice = new { id = user.Id, displayName = user.DisplayName },
+            securityKey = key,
+            userInEnterprise = false
+        };
+    });
+});
+app.MapGet(P + "sdk/user", (HttpRequest r) => Run(() =>
+{
+    var sdkApp = App(r);
+    string name = r.Query["displayName"], ext = r.Query["externalUserId"].ToString();
+    var user = sdkApp.Users.FirstOrDefault(u => ext != "" ? u.ExternalUserId == ext : u.DisplayName == name);
+    if (user == null)
+    {
+        long id = state.NewId();
+        user = new SdkUser { Id = id, UserName = "sdk" + id, Password = Guid.NewGuid().ToString("N")[..8], DisplayName = name, ExternalUserId = ext };
+        sdkApp.Users.Add(user);
+    }
+    return new { userIdentifierId = user.Id, userProfileId = user.Id, userName = user.UserName, password = user.Password };
+}));
+app.MapPost(P + "sdk/conference", async (HttpRequest r) =>
+{
+    var b = await Body(r);
+    return Run(() =>
+    {
+        App(r);
+        long id = state.NewId();
+        var room = new Room
+        {
+            Id = id.ToString(), Number = "92" + id.ToString("D5"), DisplayName = Str(b, "meetingName"),
+            Password = (bool?)b["requirePassword"] == true ? Random.Shared.Next(1000, 10000).ToString() : ""
+        };
+        state.Rooms.Add(room);
+        return new { meetingNumber = room.Number, password = room.Password, shareUrl = "https://localhost:" + Port(r) + "/share/" + room.Number };
+    });
+});
+
+// ---- logs and reports
+app.MapPost(P + "debugLogUpload", () => Run(() => { state.LogUploads++; return new { }; }));
+app.MapPost(P + "eventReport", () => Run(() => { state.EventReports++; return new { }; }));
+
+// ---- test-only views into the state
+app.MapGet("/test/lastcode", (HttpRequest r) => Run(() => Results.Text(state.LastCode.GetValueOrDefault(r.Query["phone"].ToString(), ""))));
+app.MapGet("/test/hand", (HttpRequest r) => Run(() => Results.Text(state.Hands.GetValueOrDefault(r.Query["meetingId"] + "/" + r.Query["di"], ""))));
+app.MapPost("/test/clock", (HttpRequest r) => Run(() => { state.ClockOffsetMs = long.Parse(r.Query["offsetMinutes"]) * 60000; return new { }; }));
+
+Push.Map(app, state);
+app.Run();
