@@ -25,7 +25,6 @@ public class Account
     public string DeviceName { get; set; }
     public string Email { get; set; } = "";
     public long StorageUsed { get; set; }
-    public Room Room { get; set; }
 }
 
 public class RoomDevice
@@ -121,8 +120,6 @@ public class CloudState
     public Dictionary<string, int> CodesSent { get; } = new();
     /// <summary>Hand state ("up", "down", "muted") by "meetingId/di".</summary>
     public Dictionary<string, string> Hands { get; } = new();
-    public int EventReports { get; set; }
-    public int LogUploads { get; set; }
     /// <summary>Added to the time crtt2 reports; tests move the server clock with it.</summary>
     public long ClockOffsetMs { get; set; }
     private long mNextId = 10001;
@@ -137,7 +134,7 @@ public class CloudState
             Accounts.Add(new Account
             {
                 Id = a.Id, Login = a.Account, Password = a.Password, DisplayName = a.DisplayName, Number = a.Number,
-                DeviceId = a.DeviceId, DeviceName = a.DisplayName, Email = a.Email ?? "", StorageUsed = a.StorageUsed, Room = a.Room
+                DeviceId = a.DeviceId, DeviceName = a.DisplayName, Email = a.Email ?? "", StorageUsed = a.StorageUsed
             });
         }
         RoomDevices = seed.RoomDevices;

@@ -278,7 +278,7 @@ app.MapPost(P + "register", async (HttpRequest r) =>
         state.Accounts.Add(new Account
         {
             Id = id, Login = phone, Password = Str(b, "password"), DisplayName = name, Number = "81" + id.ToString("D5"),
-            DeviceId = state.NewId(), DeviceName = name, Email = Str(b, "email"), Room = room
+            DeviceId = state.NewId(), DeviceName = name, Email = Str(b, "email")
         });
         return new { };
     });
@@ -477,8 +477,22 @@ app.MapPost(P + "sdk/conference", async (HttpRequest r) =>
 });
 
 // ---- logs and reports
-app.MapPost(P + "debugLogUpload", () => Run(() => { state.LogUploads++; return new { }; }));
-app.MapPost(P + "eventReport", () => Run(() => { state.EventReports++; return new { }; }));
+app.MapPost(P + "debugLogUpload", async (HttpRequest r) =>
+{
+    var zip = new MemoryStream();
+    await r.Body.CopyToAsync(zip);
+    return Run(() =>
+    {
+        state.Auth(r);
+        byte[] data = zip.ToArray();
+        return data.Length > 4 && data[0] == 'P' && data[1] == 'K' ? new { } : throw new CloudError(400, CloudState.BAD_PARAMETER, "not a zip");
+    });
+});
+app.MapPost(P + "eventReport", async (HttpRequest r) =>
+{
+    var b = await Body(r);
+    return Run(() => b.Count > 0 ? new { } : throw new CloudError(400, CloudState.BAD_PARAMETER, "empty report"));
+});
 
 // ---- test-only views into the state
 app.MapGet("/test/lastcode", (HttpRequest r) => Run(() => Results.Text(state.LastCode.GetValueOrDefault(r.Query["phone"].ToString(), ""))));

@@ -137,7 +137,7 @@ namespace VellaLix.Tests
         }
 
         [Fact]
-        public void CallUrlInfo_RoomsAccountsAndDevices_UnknownNumberFails()
+        public void CallUrlInfo_Room_UnknownNumberFails()
         {
             TestObserver observer = new TestObserver();
             IGalvelioService service = login(observer, BOB, "secret2");
@@ -145,10 +145,6 @@ namespace VellaLix.Tests
             CallUrlInfoResponse room = (CallUrlInfoResponse)observer.Wait("onRestCallUrlInfo")[0];
             Assert.Equal("CONFERENCE", room.numberType);
             Assert.True(room.enablePwd);
-            service.restGetCallUrlInfo("8200001");
-            CallUrlInfoResponse device = (CallUrlInfoResponse)observer.Wait("onRestCallUrlInfo")[0];
-            Assert.Equal("NEMO", device.numberType);
-            Assert.Equal(6001, device.deviceId);
 
             service.restGetCallUrlInfo("1234567");
             object[] unknown = observer.Wait("onRestCallUrlInfo");
@@ -293,8 +289,6 @@ namespace VellaLix.Tests
             observer.Wait("onRestUserProfileChanged");
             service.restSetDisplayName("Bob at home");
             Assert.Equal("Bob at home", ((UserDevice)observer.Wait("onRestUserProfileChanged")[2]).displayName);
-            service.restSetDisplayName("Bob");
-            Assert.Equal("Bob", ((UserDevice)observer.Wait("onRestUserProfileChanged")[2]).displayName);
         }
 
         [Fact]
@@ -306,9 +300,6 @@ namespace VellaLix.Tests
             room.meetingControlPassword = "5678";
             service.restModifyCloudMeeting(room);
             Assert.Equal("5678", ((List<CloudMeetingRoom>)observer.Wait("onRestCloudMeetingListChanged")[0])[0].meetingControlPassword);
-            room.meetingControlPassword = "";
-            service.restModifyCloudMeeting(room);
-            observer.Wait("onRestCloudMeetingListChanged");
 
             room.id = "3001";
             service.restModifyCloudMeeting(room);

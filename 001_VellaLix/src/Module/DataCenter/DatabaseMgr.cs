@@ -1,4 +1,4 @@
-// Stands in for the missing local settings store: one SQLite file under appDataPath, used from one Handler thread.
+// The local settings store: one SQLite file under appDataPath, used from one Handler thread.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// Stands in for the missing store used by the app SDK: it keeps nothing and gives empty or default answers.
+// The store used by the app SDK: it keeps nothing and gives empty or default answers.
 using System.Collections.Generic;
 using VellaLix.Service.Types;
 

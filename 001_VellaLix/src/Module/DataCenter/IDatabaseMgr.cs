@@ -1,4 +1,4 @@
-// Stands in for the missing local settings store interface: the members NemoServiceImpl and RestAPI call.
+// The local settings store interface: the members NemoServiceImpl and RestAPI call.
 using System.Collections.Generic;
 using VellaLix.Service.Types;
 

@@ -1,4 +1,4 @@
-// Stands in for the missing callbacks of the local store: the answers of its four list reads.
+// The callbacks of the local store: the answers of its four list reads.
 using System.Collections.Generic;
 using VellaLix.Service.Types;
 

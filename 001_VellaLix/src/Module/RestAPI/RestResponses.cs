@@ -102,7 +102,6 @@ namespace VellaLix.Module.RestAPI
     public class RestErrorResponse
     {
         public int errorCode;
-        public string userMessage;
     }
 
     /// <summary>

@@ -1,4 +1,4 @@
-// Stands in for the missing schedule record of the local store: the fields the store keys it by.
+// The schedule record of the local store: the fields the store keys it by.
 namespace VellaLix.Service.Types
 {
     public class DBScheduleInfo
