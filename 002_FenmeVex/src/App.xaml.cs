@@ -66,7 +66,15 @@ namespace FenmeVex
             // log4net.config (beside the exe) writes into %property{LogDir}, the folder LogUploader uploads.
             GlobalContext.Properties["LogDir"] = path;
             XmlConfigurator.Configure(new System.IO.FileInfo(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "log4net.config")));
-            setup_crash_handler(path);
+            // The engine stand-in (a managed WinRTCSDK.dll) has no native crash handler to set up.
+            try
+            {
+                setup_crash_handler(path);
+            }
+            catch (EntryPointNotFoundException ex)
+            {
+                log.Warn("no crash handler: " + ex.Message);
+            }
 
             SetLanguageDictionary();
             AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(CurrentDomain_UnhandledException);
