@@ -1,7 +1,8 @@
 // Stand-in for the native call engine (WinRTCSDK.dll), which is not to be had here.
-// It places no real calls: prepareCall hands out call indexes, and call, content, dual-stream and
-// whiteboard requests are answered through IWinRTCSDKCallbacks with that index, one after another
-// on a pool thread (never on the caller's stack). Setters that nothing reads back do nothing.
+// It places no real calls: prepareCall hands out call indexes, and call, content, dual-stream,
+// whiteboard, recording and media-file requests are answered through IWinRTCSDKCallbacks (with the
+// call's index where they carry one), one after another on a pool thread (never on the caller's
+// stack). Setters that nothing reads back do nothing.
 
 using System;
 using System.Threading;
@@ -292,6 +293,7 @@ namespace WinRTCSDK
 
         public void mediaFilePrepare(string fileName, float volume)
         {
+            reportMediaFileEvent(MediaFileEventTypeMananged.OpenCompleted);
         }
 
         public void mediaFileStart()
@@ -316,6 +318,14 @@ namespace WinRTCSDK
 
         public void mediaFileRelease()
         {
+            reportMediaFileEvent(MediaFileEventTypeMananged.OnClosed);
+        }
+
+        private void reportMediaFileEvent(MediaFileEventTypeMananged eventType)
+        {
+            MediaFileEventArgMananged arg = new MediaFileEventArgMananged();
+            arg.eventType = eventType;
+            report(() => mCallbacks.onMediaFileEvent(arg));
         }
 
         public void setMediaFileShareOnlyMode()
