@@ -2190,7 +2190,7 @@ namespace FenmeVex
 
         /// <summary>
         /// Runs on the UI thread. Any disconnect reports an unknown network to the media service. A
-        /// kickout or a billing lockout tears down the UI back to login. Other error codes only
+        /// kickout or an invalid security key tears down the UI back to login. Other error codes only
         /// mark the main window offline.
         /// </summary>
         private void onAccessServerConnChanged_priv(WSConnectionStatus status)

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using VellaLix.Service;
 using VellaLix.Service.Types;
+using VellaLix.Utils.Common;
 using Xunit;
 
 namespace VellaLix.Tests
@@ -77,12 +78,19 @@ namespace VellaLix.Tests
             Assert.Equal("", service.dbGetServerAddress());
             Assert.Equal("", service.dbGetProxyInfo());
             service.dbUpdateServerAddress("localhost:18999");
-            service.dbUpdateProxyInfo("{\"type\":1,\"host\":\"127.0.0.1\",\"port\":3128}");
+            // As the proxy window stores it and AppUIState reads it back at the next start.
+            DBProxyInfo proxy = new DBProxyInfo();
+            proxy.type = 1;
+            proxy.host = "127.0.0.1";
+            proxy.port = 3128;
+            service.dbUpdateProxyInfo(proxy.ToString());
 
             service = TestService.Create(new TestObserver(), WinDeviceType.PC_CLIENT, dir);
 
             Assert.Equal("localhost:18999", service.dbGetServerAddress());
-            Assert.Equal("{\"type\":1,\"host\":\"127.0.0.1\",\"port\":3128}", service.dbGetProxyInfo());
+            proxy = (DBProxyInfo)JsonUtil.toObject(service.dbGetProxyInfo(), typeof(DBProxyInfo));
+            Assert.Equal("127.0.0.1", proxy.host);
+            Assert.Equal(3128, proxy.port);
         }
 
         [Fact]

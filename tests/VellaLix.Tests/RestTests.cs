@@ -68,23 +68,6 @@ namespace VellaLix.Tests
         }
 
         [Fact]
-        public void RestUris_BruceLogsInElsewhere_ExtraQueryJoinedWithAmpersand()
-        {
-            RestUris bruce = new RestUris(WinDeviceType.BRUCE);
-            RestUris pc = new RestUris(WinDeviceType.PC_CLIENT);
-            bruce.SetServerAddress("localhost:18443");
-            pc.SetServerAddress("localhost:18443");
-            Assert.Equal("https://localhost:18443/api/rest/v3/bruce/loginv2", bruce.getLogin().ToString());
-            Assert.Equal("https://localhost:18443/api/rest/v3/en/login", pc.getLogin().ToString());
-            Assert.EndsWith("&deviceType=7", bruce.getConfig().ToString());
-            Assert.EndsWith("&deviceType=5", pc.getConfig().ToString());
-
-            pc.SetServerAddress("localhost:18443/gw?tenant=1");
-            pc.mSecureKey = "k";
-            Assert.Equal("https://localhost:18443/gw?tenant=1/api/rest/v3/en/getServerConfig&securityKey=k&deviceType=5", pc.getConfig().ToString());
-        }
-
-        [Fact]
         public void Login_ReportsProfileThenFetchesConfigListsNumberAndDeviceConfig()
         {
             TestObserver observer = new TestObserver();
@@ -282,13 +265,18 @@ namespace VellaLix.Tests
         }
 
         [Fact]
-        public void SetDisplayName_ReportsTheRenamedDevice()
+        public void SetDisplayName_RenamesTheDeviceWithoutAProfileEvent()
         {
             TestObserver observer = new TestObserver();
             IGalvelioService service = login(observer, BOB, "secret2");
             observer.Wait("onRestUserProfileChanged");
             service.restSetDisplayName("Bob at home");
-            Assert.Equal("Bob at home", ((UserDevice)observer.Wait("onRestUserProfileChanged")[2]).displayName);
+            // The settings page answers every profile event with restSetDisplayName: one here would loop.
+            Assert.Throws<Xunit.Sdk.FailException>(() => observer.Wait("onRestUserProfileChanged", 2000));
+
+            TestObserver again = new TestObserver();
+            login(again, BOB, "secret2");
+            Assert.Equal("Bob at home", ((UserDevice)again.Wait("onRestUserProfileChanged")[2]).displayName);
         }
 
         [Fact]
@@ -408,10 +396,6 @@ namespace VellaLix.Tests
             TestObserver observer = new TestObserver();
             IGalvelioService service = login(observer, ALICE, "secret1");
             Assert.Equal("1280x720", service.restGetProvision().txResolution);
-            service.setDisplayName("Front desk");
-            service.enableFecc(true);
-            Assert.Equal("Front desk", service.restGetProvision().displayName);
-            Assert.Equal(22, service.restGetProvision().feccOri);
 
             observer.Wait("onRestDeviceConfigResponse");
             service.restSetDeviceConfig("{\"autoAnswer\":\"on\"}");

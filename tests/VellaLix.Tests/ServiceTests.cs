@@ -105,19 +105,6 @@ namespace VellaLix.Tests
         }
 
         [Fact]
-        public void UploadLogWithoutLogServerReportsNothing()
-        {
-            TestObserver observer = new TestObserver();
-            IGalvelioService service = TestService.Create(observer);
-            service.logMgrUpdateLogServer();
-
-            service.restUploadLog("feedback");
-
-            Thread.Sleep(2000);
-            Assert.False(observer.Seen("onLogUploadResult"));
-        }
-
-        [Fact]
         public void PushConnectsAndIsKickedOutBySecondLogin()
         {
             TestObserver observer = new TestObserver();
@@ -134,6 +121,22 @@ namespace VellaLix.Tests
                 Assert.False(status.IsConnected);
                 Assert.Equal(WSError.E_LOGIN_FROM_OTHER_DEVICE, status.ErrorCode);
             }
+        }
+
+        [Fact]
+        public void ProxySwitchedOff_SignInAndPushReachTheCloud()
+        {
+            TestObserver observer = new TestObserver();
+            IGalvelioService service = TestService.Create(observer);
+            // Nothing listens on port 1; the proxy window switches a proxy off with ("", -1).
+            service.setWebProxy("localhost", 1);
+            service.setWebProxy(string.Empty, -1);
+
+            service.restLogin(ALICE, "secret1");
+            Assert.Equal(RestAPIResults.REST_API_SUCCESS, observer.Wait("onRestLoginResult")[0]);
+            observer.Wait("onRestServerConfigChanged");
+            service.accessServerConnect();
+            Assert.True(((WSConnectionStatus)observer.Wait("onAccessServerConnChanged")[0]).IsConnected);
         }
 
         [Fact]
@@ -194,9 +197,12 @@ namespace VellaLix.Tests
 
             Assert.True(Task.Run(() => service.shutdown()).Wait(10000), "shutdown did not return");
 
-            // Closing the push channel on shutdown is no loss to report.
-            Thread.Sleep(1000);
-            Assert.Throws<Xunit.Sdk.FailException>(() => observer.Wait("onAccessServerConnChanged", 1000));
+            // A push channel left open would be kicked out by this second sign-in; closing it on
+            // shutdown is no loss to report either.
+            using (Open("/websocket/message", ALICE, "secret1"))
+            {
+                Assert.Throws<Xunit.Sdk.FailException>(() => observer.Wait("onAccessServerConnChanged", 2000));
+            }
         }
     }
 }

@@ -146,7 +146,7 @@ namespace VellaLix.Module.DataCenter
         }
 
         /// <summary>
-        /// Most recent first. Rows of the same date (LoginViewModel rewrites its list with date 0)
+        /// Most recent first. Rows of the same date
         /// keep the order they were first written in.
         /// </summary>
         public void getLoginUserList()

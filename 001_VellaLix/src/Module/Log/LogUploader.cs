@@ -94,13 +94,13 @@ namespace VellaLix.Module.Log
         }
 
         /// <summary>
-        /// The flag is set before startZipUploadLogs starts the post, so the result callback reads
-        /// the flag of this request.
+        /// The flag is set only after startZipUploadLogs returns. The result callback is
+        /// asynchronous, so it reads the flag of this request and not the one before it.
         /// </summary>
         private void doUpload(string comment, bool fromConsole)
         {
-            uploadFromNconsole = fromConsole;
             startZipUploadLogs(comment);
+            uploadFromNconsole = fromConsole;
         }
 
         /// <summary>
@@ -201,15 +201,15 @@ namespace VellaLix.Module.Log
         }
 
         /// <summary>
-        /// A zip left over from an earlier attempt takes priority and is sent as it is, once the
-        /// log server is valid. New logs are packed only when no leftover zip exists.
+        /// A zip left over from an earlier attempt takes priority and is sent as it is, even when
+        /// the log server is not valid. New logs are packed only when no leftover zip exists.
         /// </summary>
         public void startZipUploadLogs(String comments)
         {
             try
             {
                 this.comments = comments;
-                if (IsLogServerValid && Directory.Exists(STR_LOG_UPLOAD_FOLDER) && File.Exists(STR_LOG_UPLOAD_ZIP_PATH))
+                if (Directory.Exists(STR_LOG_UPLOAD_FOLDER) && File.Exists(STR_LOG_UPLOAD_ZIP_PATH))
                 {
                     startSendCommands(comments, true, true,false);
                     log.Info("upload pending zip file to server");

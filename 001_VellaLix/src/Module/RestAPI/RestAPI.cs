@@ -434,7 +434,6 @@ namespace VellaLix.Module.RestAPI
                     return;
                 }
                 mUserDevice.displayName = name;
-                mCallbacks.onRestUserProfileChanged(mUserProfile, mUserInEnterprise, mUserDevice);
             });
         }
 

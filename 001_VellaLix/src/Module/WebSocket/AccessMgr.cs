@@ -62,7 +62,7 @@ namespace VellaLix.Module.WebSocket
 
         public void setWebProxy(string host, int port)
         {
-            mProxy = new WebProxy(host, port);
+            mProxy = (host == null || host == "") ? null : new WebProxy(host, port);
         }
 
         public void register(RegisterVersionInfo info)

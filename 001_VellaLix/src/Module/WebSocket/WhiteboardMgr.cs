@@ -78,7 +78,7 @@ namespace VellaLix.Module.WebSocket
 
         public void setWebProxy(string host, int port)
         {
-            mProxy = new WebProxy(host, port);
+            mProxy = (host == null || host == "") ? null : new WebProxy(host, port);
         }
 
         public void shutdown()

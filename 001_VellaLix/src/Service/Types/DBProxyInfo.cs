@@ -1,3 +1,5 @@
+using VellaLix.Utils.Common;
+
 namespace VellaLix.Service.Types
 {
     /// <summary>
@@ -11,5 +13,13 @@ namespace VellaLix.Service.Types
         public int udpType;
         public string udpHost;
         public int udpPort;
+
+        /// <summary>
+        /// The JSON that dbUpdateProxyInfo stores and AppUIState.CheckProxyConfig reads back.
+        /// </summary>
+        public override string ToString()
+        {
+            return JsonUtil.toJson(this);
+        }
     }
 }
