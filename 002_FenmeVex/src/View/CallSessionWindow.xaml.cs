@@ -34,7 +34,13 @@ namespace FenmeVex.View
         public CallSessionWindow()
         {
             InitializeComponent();
+            // Received content is laid out content first until the user chooses a receive mode.
+            if (DataManager.GetInstance().ContentRecvLayoutMode == UILayoutContentRecvMode.ModeUnknow)
+            {
+                DataManager.GetInstance().ContentRecvLayoutMode = UILayoutContentRecvMode.MULTI_PIC_CONTENT_HIGH_PRIORITY;
+            }
             DataContext = mVM;
+            mVM.CallWindow = this;
         }
 
         public void onCalling(int callIndex, DeviceInfo device)

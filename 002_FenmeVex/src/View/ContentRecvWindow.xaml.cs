@@ -21,6 +21,7 @@ namespace FenmeVex.View
         {
             InitializeComponent();
             DataContext = mVM;
+            mVM.CallWindow = this;
         }
 
         public void Show(bool isHideToolBar)

@@ -1,11 +1,13 @@
 // The live-hosting window. It shows the live
 // manage page for AppUIState.HostLiveQuery (set by WebBorwerCreateLivePage); its link to a live's
-// control page opens that page in the meeting manager window (live control).
+// control page opens that page in the meeting manager window (live control), and its start-live
+// link dials the live.
 using System;
 using System.Windows;
 using System.Windows.Navigation;
 using log4net;
 using FenmeVex.View.Common;
+using FenmeVex.ViewModel;
 
 namespace FenmeVex.View
 {
@@ -76,13 +78,32 @@ namespace FenmeVex.View
 
         /// <summary>
         /// The link to a live's control page is not loaded here: its query becomes LiveInfoQuery and
-        /// the meeting manager window opens that page for live control.
+        /// the meeting manager window opens that page for live control. The "torrera" start-live
+        /// link ("torrera://startlive?liveId=…&amp;number=…") dials the number in live mode, so the
+        /// call starts that live.
         /// </summary>
         private void WebBrowser_Navigating(object sender, NavigatingCancelEventArgs e)
         {
             if (e.Uri != null && e.Uri.Scheme != null)
             {
-                if (e.Uri.LocalPath.Equals("/live/liveVideo/pcclient/control"))
+                if (e.Uri.Scheme.Equals("torrera") && e.Uri.Host.Equals("startlive"))
+                {
+                    e.Cancel = true;
+                    string liveId = StringHandle.AnalysisCommon(e.Uri.Query, "liveId=");
+                    string callDialNum = StringHandle.AnalysisCommon(e.Uri.Query, "number=");
+                    if (callDialNum != string.Empty && callDialNum.Length > 0)
+                    {
+                        string number = System.Web.HttpUtility.UrlEncode(callDialNum, System.Text.Encoding.GetEncoding("GB2312"));
+                        AppUIState.getIntance().NemoLiveId = liveId;
+                        AppUIState.getIntance().LiveAction = "start";
+                        AppUIState.getIntance().CallType = UIDialType.AudioVideo;
+                        AppUIState.getIntance().IsScheduledMeeetingControl = false;
+                        AppUIState.getIntance().CallSessionMode = UICallSessionMode.GalvelioLive;
+                        AppUIState.getIntance().mAnonymousCall = false;
+                        VellaLix.Service.NemoServiceFactory.getNemoService().restGetCallUrlInfo(number);
+                    }
+                }
+                else if (e.Uri.LocalPath.Equals("/live/liveVideo/pcclient/control"))
                 {
                     e.Cancel = true;
                     string query = e.Uri.Query;

@@ -21,6 +21,7 @@ namespace FenmeVex.View
         public SettingsAboutPage()
         {
             InitializeComponent();
+            DataContext = new AboutViewModle();
             // These two editions hide the download section entirely.
             if (AppUIState.getIntance().CustomerizedKey.Equals(AppUIState.getIntance().RENREDEXCustomizedName) ||
             AppUIState.getIntance().CustomerizedKey.Equals(AppUIState.getIntance().ValsaZaCustomizedName))

@@ -32,6 +32,7 @@ namespace FenmeVex.ViewModel
         private string mRecordingUrl = string.Empty;
         private bool mInCall = false;
         private bool mCanClose = false;
+        private Window mCallWindow;
         private DispatcherTimer mCallTimer;
         private TimeSpan mCallDuration = TimeSpan.Zero;
         private Dictionary<String, Rectangle> mScreenRect = new Dictionary<String, Rectangle>();
@@ -46,7 +47,6 @@ namespace FenmeVex.ViewModel
         private bool mIsRecording = false;
         private bool mHandUp = false;
         private string mCaption = string.Empty;
-        private string mNotice = string.Empty;
         private BitmapSource mContentFrame;
         private ObservableCollection<string> mScreenList = new ObservableCollection<string>();
         private string mSelectedScreen;
@@ -68,6 +68,15 @@ namespace FenmeVex.ViewModel
         {
             get { return mCanClose; }
             set { mCanClose = value; }
+        }
+
+        /// <summary>
+        /// The window this is the DataContext of: notices show as toasts over it.
+        /// </summary>
+        public Window CallWindow
+        {
+            get { return mCallWindow; }
+            set { mCallWindow = value; }
         }
 
         public string DisplayName
@@ -128,12 +137,6 @@ namespace FenmeVex.ViewModel
         {
             get { return mCaption; }
             set { mCaption = value; RaisePropertyChanged("Caption"); }
-        }
-
-        public string Notice
-        {
-            get { return mNotice; }
-            set { mNotice = value; RaisePropertyChanged("Notice"); }
         }
 
         public BitmapSource ContentFrame
@@ -258,7 +261,7 @@ namespace FenmeVex.ViewModel
             log.Info("reset reason: " + reason);
             if ("MediaUdpBlock".Equals(reason))
             {
-                Notice = Text("callUdpBlock");
+                AppUIState.getIntance().popupNotify(Text("callUdpBlock"), mCallWindow);
                 NemoServiceFactory.getNemoService().hangup(AppUIState.getIntance().CallIndex, reason);
                 return false;
             }
@@ -353,7 +356,10 @@ namespace FenmeVex.ViewModel
 
         public void onRecordingStateNotification(RecordStateNotifyManaged info)
         {
-            Notice = info.isStart ? Text("callRecordingByOther") : String.Empty;
+            if (info.isStart)
+            {
+                AppUIState.getIntance().popupNotify(Text("callRecordingByOther"), mCallWindow);
+            }
         }
 
         public void onConfMgmtStateChanged(ConfMgmtInfoManaged info)
@@ -363,7 +369,7 @@ namespace FenmeVex.ViewModel
                 MicMuted = true;
                 DataManager.GetInstance().InCallMicMute = true;
                 NemoServiceFactory.getNemoService().SetMicMute(true);
-                Notice = Text("callMutedByHost");
+                AppUIState.getIntance().popupNotify(Text("callMutedByHost"), mCallWindow);
             }
         }
 
@@ -387,7 +393,7 @@ namespace FenmeVex.ViewModel
             }
             else
             {
-                Notice = Text("callRecordNoAuth");
+                AppUIState.getIntance().popupNotify(Text("callRecordNoAuth"), mCallWindow);
             }
         }
 
@@ -399,7 +405,7 @@ namespace FenmeVex.ViewModel
             }
             else
             {
-                Notice = Text("callRecordNoStorage");
+                AppUIState.getIntance().popupNotify(Text("callRecordNoStorage"), mCallWindow);
             }
         }
 
@@ -511,6 +517,16 @@ namespace FenmeVex.ViewModel
                 height = (int)SystemParameters.PrimaryScreenHeight
             });
             NemoServiceFactory.getNemoService().startWhiteboard(AppUIState.getIntance().CallIndex, data);
+        }
+
+        /// <summary>
+        /// The receive mode for content (the index of its UILayoutContentRecvMode); a new mode asks
+        /// for the streams it lays out at once.
+        /// </summary>
+        public int ContentRecvMode
+        {
+            get { return (int)DataManager.GetInstance().ContentRecvLayoutMode; }
+            set { DataManager.GetInstance().ContentRecvLayoutMode = (UILayoutContentRecvMode)value; AppUIState.getIntance().SetCallWindowLayoutMode(); }
         }
 
         public ICommand LayoutMode
