@@ -98,13 +98,11 @@ namespace WinRTCSDK
 
     public class ContentStateInfoManaged
     {
-        public int callIndex;
         public ContentStateManaged contentState;
     }
 
     public class WhiteboardStateInfoManaged
     {
-        public int callIndex;
         public WhiteboardStateManaged state;
         public string data;
         public string reason;

@@ -1,10 +1,13 @@
 // Stand-in for the native call engine (WinRTCSDK.dll), which is not to be had here.
-// It places no real calls: prepareCall hands out call indexes, and call, content, dual-stream,
-// whiteboard, recording and media-file requests are answered through IWinRTCSDKCallbacks (with the
-// call's index where they carry one), one after another on a pool thread (never on the caller's
-// stack). Setters that nothing reads back do nothing.
+// It places no real calls: prepareCall hands out call indexes, and call, roster, layout, content,
+// dual-stream, whiteboard, recording and media-file requests are answered through IWinRTCSDKCallbacks
+// (with the call's index where they carry one), one after another on a pool thread (never on the
+// caller's stack). The far end of a call is the one dialled or answered: its URL ("number@TYPE")
+// gives the meeting number of the call states and the one roster entry. Setters that nothing reads
+// back do nothing.
 
 using System;
+using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -21,9 +24,13 @@ namespace WinRTCSDK
             + "\"content\":{\"audioRxInfo\":[],\"audioTxInfo\":[],\"videoRxInfo\":[],\"videoTxInfo\":[]},"
             + "\"networkInfo\":{\"rtt\":0,\"rxDetectBw\":0,\"rxJitter\":0,\"rxLost\":0,\"txDetectBw\":0,\"txJitter\":0,\"txLost\":0}}";
 
+        // The far end is the call's only other participant.
+        private const uint FAR_END_PID = 1;
+
         private IWinRTCSDKCallbacks mCallbacks;
         private LogCallback mLog;
         private int mLastCallIndex = 0;
+        private string mCallUrl = "";
         private object mReportLock = new object();
         private Task mReports = Task.FromResult(0);
 
@@ -44,15 +51,23 @@ namespace WinRTCSDK
             }
         }
 
-        private void reportCallState(int callIndex, CallStateManaged state, string reason)
+        private void reportCallState(int callIndex, CallStateManaged state, string reason, string url)
         {
             CallStateChangedInfoManaged info = new CallStateChangedInfoManaged();
             info.callIndex = callIndex;
             info.state = state;
             info.reason = reason;
-            info.meetingId = "";
-            info.vcnumber = "";
+            info.meetingId = callNumber(url);
+            info.vcnumber = callNumber(url);
             mCallbacks.onCallStateChanged(info);
+        }
+
+        /// <summary>
+        /// The number of a call URL: what comes before the '@' of "number@TYPE".
+        /// </summary>
+        private static string callNumber(string url)
+        {
+            return url.Split('@')[0];
         }
 
         // Setup
@@ -111,29 +126,32 @@ namespace WinRTCSDK
         public void makeCall(int callIndex, string url, int callMode, string append, string localUrlType, string liveId, string hideId, string associatedEntity)
         {
             mLog("makeCall callIndex: " + callIndex + ", url: " + url);
+            mCallUrl = url;
             report(() =>
             {
-                reportCallState(callIndex, CallStateManaged.CALL_SETUP, "");
-                reportCallState(callIndex, CallStateManaged.CALL_DIALING, "");
-                reportCallState(callIndex, CallStateManaged.CALL_LINE_CONNECTED, "");
+                reportCallState(callIndex, CallStateManaged.CALL_SETUP, "", url);
+                reportCallState(callIndex, CallStateManaged.CALL_DIALING, "", url);
+                reportCallState(callIndex, CallStateManaged.CALL_LINE_CONNECTED, "", url);
             });
         }
 
         public void answerCall(int callIndex, string uri, int rate, int peerType, int callMode, bool isReplace, string reserved, string associatedEntity)
         {
             mLog("answerCall callIndex: " + callIndex + ", uri: " + uri);
+            mCallUrl = uri;
             report(() =>
             {
-                reportCallState(callIndex, CallStateManaged.CALL_SETUP, "");
-                reportCallState(callIndex, CallStateManaged.CALL_CONNECTING, "");
-                reportCallState(callIndex, CallStateManaged.CALL_LINE_CONNECTED, "");
+                reportCallState(callIndex, CallStateManaged.CALL_SETUP, "", uri);
+                reportCallState(callIndex, CallStateManaged.CALL_CONNECTING, "", uri);
+                reportCallState(callIndex, CallStateManaged.CALL_LINE_CONNECTED, "", uri);
             });
         }
 
         public void dropCall(int callIndex, string reason)
         {
             mLog("dropCall callIndex: " + callIndex + ", reason: " + reason);
-            report(() => reportCallState(callIndex, CallStateManaged.CALL_IDLE, reason));
+            string url = mCallUrl;
+            report(() => reportCallState(callIndex, CallStateManaged.CALL_IDLE, reason, url));
         }
 
         public void addOtherCallee(int callIndex, string[] calleeUri, int uriNumber)
@@ -216,7 +234,6 @@ namespace WinRTCSDK
         public void contentStart(int callIndex, int clientId, int contentType)
         {
             ContentStateInfoManaged info = new ContentStateInfoManaged();
-            info.callIndex = callIndex;
             info.contentState = ContentStateManaged.MS_CONTENT_SEND_STARTED;
             report(() => mCallbacks.onContentStateChanged(info));
         }
@@ -224,7 +241,6 @@ namespace WinRTCSDK
         public void contentStop(int callIndex, int clientId)
         {
             ContentStateInfoManaged info = new ContentStateInfoManaged();
-            info.callIndex = callIndex;
             info.contentState = ContentStateManaged.MS_CONTENT_IDLE;
             report(() => mCallbacks.onContentStateChanged(info));
         }
@@ -232,7 +248,6 @@ namespace WinRTCSDK
         public void whiteboardStart(int callIndex, string data)
         {
             WhiteboardStateInfoManaged info = new WhiteboardStateInfoManaged();
-            info.callIndex = callIndex;
             info.state = WhiteboardStateManaged.WHITEBOARD_STARTED;
             info.data = data;
             info.reason = "";
@@ -242,7 +257,6 @@ namespace WinRTCSDK
         public void whiteboardStop(int callIndex)
         {
             WhiteboardStateInfoManaged info = new WhiteboardStateInfoManaged();
-            info.callIndex = callIndex;
             info.state = WhiteboardStateManaged.WHITEBOARD_STOPPED;
             info.data = "";
             info.reason = "";
@@ -257,14 +271,49 @@ namespace WinRTCSDK
 
         public void toggleCustomLayout(bool enabled, bool needRoster)
         {
+            if (enabled && needRoster)
+            {
+                reportRoster();
+            }
         }
 
+        /// <summary>
+        /// One layout entry per requested participant, showing that participant's video.
+        /// </summary>
         public void customLayout(CustomLayoutInfoManaged layoutInfo)
         {
+            LayoutChangedInfoManaged info = new LayoutChangedInfoManaged();
+            info.layoutInfos = new SDKLayoutInfoManaged[layoutInfo.layoutElements.Length];
+            for (int i = 0; i < info.layoutInfos.Length; i++)
+            {
+                SDKLayoutInfoManaged layout = new SDKLayoutInfoManaged();
+                layout.layoutVideoState = LayoutVideoStateManaged.VIDEO_SHOWING;
+                layout.dataSourceID = "video-" + layoutInfo.layoutElements[i].participantId;
+                layout.layoutUIResources = new UILayoutResourceManaged();
+                info.layoutInfos[i] = layout;
+            }
+            report(() => mCallbacks.onLayoutChanged(info));
         }
 
         public void requestRoster(int startIndex, int length)
         {
+            reportRoster();
+        }
+
+        /// <summary>
+        /// The roster holds the far end of the last call: its number as the device name, its URL
+        /// as the device id.
+        /// </summary>
+        private void reportRoster()
+        {
+            RosterElementManaged farEnd = new RosterElementManaged();
+            farEnd.pid = FAR_END_PID;
+            farEnd.deviceName = callNumber(mCallUrl);
+            farEnd.deviceId = mCallUrl;
+            RosterInfoManaged info = new RosterInfoManaged();
+            info.elementsMap = new Dictionary<uint, RosterElementManaged>();
+            info.elementsMap[farEnd.pid] = farEnd;
+            report(() => mCallbacks.onRosterChanged(info));
         }
 
         public void getStatistics(RTCSDKStatisticsManaged sta)
