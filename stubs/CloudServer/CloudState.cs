@@ -56,7 +56,6 @@ public class Session
 {
     public string Kind { get; set; }
     public long Id { get; set; }
-    public string DisplayName { get; set; }
 }
 
 /// <summary>A failed request: HTTP status and the errorCode the client maps.</summary>
@@ -112,6 +111,8 @@ public class CloudState
     public JsonObject Media { get; }
     public long StorageTotal { get; }
     public Dictionary<string, Session> Sessions { get; } = new();
+    /// <summary>The key last used from each client address (account/info/validate carries none).</summary>
+    public Dictionary<string, string> LastKeys { get; } = new();
     /// <summary>Device configs by device id, created with defaults on first read.</summary>
     public Dictionary<long, JsonObject> DeviceConfigs { get; } = new();
     /// <summary>Verification codes by "action:phone", and how many were sent per phone.</summary>
@@ -133,7 +134,7 @@ public class CloudState
             Rooms.Add(a.Room);
             Accounts.Add(new Account
             {
-                Id = a.Id, Login = a.Account, Password = a.Password, DisplayName = a.DisplayName, Number = a.Number,
+                Id = a.Id, Login = Phone(a.Account), Password = a.Password, DisplayName = a.DisplayName, Number = a.Number,
                 DeviceId = a.DeviceId, DeviceName = a.DisplayName, Email = a.Email ?? "", StorageUsed = a.StorageUsed
             });
         }
@@ -158,10 +159,10 @@ public class CloudState
         }
     }
 
-    public string IssueKey(string kind, long id, string displayName)
+    public string IssueKey(string kind, long id)
     {
         string key = Guid.NewGuid().ToString("N");
-        Sessions[key] = new Session { Kind = kind, Id = id, DisplayName = displayName };
+        Sessions[key] = new Session { Kind = kind, Id = id };
         return key;
     }
 
@@ -173,6 +174,7 @@ public class CloudState
         {
             throw new CloudError(401, INVALID_KEY, "invalid security key");
         }
+        LastKeys[request.HttpContext.Connection.RemoteIpAddress.ToString()] = key;
         return session;
     }
 
@@ -182,7 +184,17 @@ public class CloudState
         return account ?? throw new CloudError(403, PERMISSION_DENIED, "not an account session");
     }
 
-    public Account FindAccount(string login) => Accounts.FirstOrDefault(a => a.Login == login);
+    /// <summary>
+    /// One form of a phone, "86-138…", for "138…", "+86-138…" and " 86-138…" (the "+" of an
+    /// unescaped query read as a space). Accounts keep their login in this form.
+    /// </summary>
+    public static string Phone(string phone)
+    {
+        phone = phone.Trim().TrimStart('+');
+        return phone.Contains('-') ? phone : "86-" + phone;
+    }
+
+    public Account FindAccount(string login) => Accounts.FirstOrDefault(a => a.Login == Phone(login));
 
     public Account CheckPassword(string login, string password)
     {
@@ -196,7 +208,7 @@ public class CloudState
 
     public Room FindRoom(string number) => Rooms.FirstOrDefault(r => r.Number == number);
 
-    /// <summary>What a number dials: a meeting room, an account's own number or a room device.</summary>
+    /// <summary>What a number dials: a meeting room, an account's own number or phone, or a room device.</summary>
     public object CallUrlInfo(string number)
     {
         var room = FindRoom(number);
@@ -204,10 +216,10 @@ public class CloudState
         {
             return new { callUrl = number + "@CONFNO", number, numberType = "CONFERENCE", displayName = room.DisplayName, avatar = "", deviceId = 0L, enablePwd = room.Password != "" };
         }
-        var account = Accounts.FirstOrDefault(a => a.Number == number);
+        var account = Accounts.FirstOrDefault(a => a.Number == number) ?? FindAccount(number);
         if (account != null)
         {
-            return new { callUrl = number + "@SOFT", number, numberType = "APP", displayName = account.DisplayName, avatar = "", deviceId = account.DeviceId, enablePwd = false };
+            return new { callUrl = account.Number + "@SOFT", number = account.Number, numberType = "APP", displayName = account.DisplayName, avatar = "", deviceId = account.DeviceId, enablePwd = false };
         }
         var device = RoomDevices.FirstOrDefault(d => d.Number == number);
         if (device != null)
@@ -238,6 +250,7 @@ public class CloudState
     /// <summary>Issues a new six-digit code for the phone and action.</summary>
     public string IssueCode(string action, string phone)
     {
+        phone = Phone(phone);
         int sent = CodesSent.GetValueOrDefault(phone);
         if (sent >= MAX_CODES_PER_PHONE)
         {
@@ -252,7 +265,7 @@ public class CloudState
 
     public void CheckCode(string action, string phone, string code)
     {
-        if (string.IsNullOrEmpty(code) || Codes.GetValueOrDefault(action + ":" + phone) != code)
+        if (string.IsNullOrEmpty(code) || Codes.GetValueOrDefault(action + ":" + Phone(phone)) != code)
         {
             throw new CloudError(400, CODE_WRONG, "wrong verification code");
         }

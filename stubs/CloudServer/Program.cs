@@ -1,5 +1,6 @@
 // Stands in for the meeting cloud, which can't be had here: answers the REST paths the client's
-// RestUris builds, from the in-memory CloudState. Push.Map adds the push and whiteboard channels.
+// RestUris builds and the web pages its server config points at, from the in-memory CloudState.
+// Push.Map adds the push and whiteboard channels.
 // Run: dotnet CloudServer.dll --urls https://127.0.0.1:18443 (certificate from the
 // ASPNETCORE_Kestrel__Certificates__Default__Path/KeyPath environment variables).
 using System.Text.Json.Nodes;
@@ -40,7 +41,7 @@ int Port(HttpRequest request) => request.Host.Port ?? request.HttpContext.Connec
 object LoginReply(Account a, string key) => new
 {
     id = a.Id,
-    userProfile = new { id = a.Id, displayName = a.DisplayName, cellPhone = "86-" + a.Login, email = a.Email, profilePicture = "", roundPicture = "", validate = false },
+    userProfile = new { id = a.Id, displayName = a.DisplayName, cellPhone = a.Login, email = a.Email, profilePicture = "", roundPicture = "", validate = false },
     userDevice = new { id = a.DeviceId, displayName = a.DeviceName },
     securityKey = key,
     resolution = state.Media["resolution"]?.ToString(),
@@ -54,7 +55,7 @@ object LoginReply(Account a, string key) => new
 object UserLogin(JsonObject body)
 {
     var account = state.CheckPassword(Str(body, "account"), Str(body, "password"));
-    return LoginReply(account, state.IssueKey("user", account.Id, account.DisplayName));
+    return LoginReply(account, state.IssueKey("user", account.Id));
 }
 
 app.MapGet("/", () => "meeting cloud stand-in");
@@ -72,7 +73,7 @@ app.MapPost("/api/rest/v3/bruce/loginv2", async (HttpRequest r) =>
         }
         var device = state.RoomDevices.FirstOrDefault(d => d.Sn == Str(b, "deviceSn") && string.Equals(d.Model, Str(b, "model"), StringComparison.OrdinalIgnoreCase))
             ?? throw new CloudError(400, CloudState.USER_NO_EXIST, "unknown device");
-        string key = state.IssueKey("device", device.Id, device.DisplayName);
+        string key = state.IssueKey("device", device.Id);
         return new { securityKey = key, sn = device.Sn, number = device.Number, id = device.Id, name = device.DisplayName };
     });
 });
@@ -87,7 +88,7 @@ app.MapPost(P + "anonymous/login", async (HttpRequest r) =>
             throw new CloudError(400, CloudState.BAD_PARAMETER, "display name missing");
         }
         long id = state.NewId();
-        string key = state.IssueKey("guest", id, name);
+        string key = state.IssueKey("guest", id);
         return new
         {
             id,
@@ -277,7 +278,7 @@ app.MapPost(P + "register", async (HttpRequest r) =>
         state.Rooms.Add(room);
         state.Accounts.Add(new Account
         {
-            Id = id, Login = phone, Password = Str(b, "password"), DisplayName = name, Number = "81" + id.ToString("D5"),
+            Id = id, Login = CloudState.Phone(phone), Password = Str(b, "password"), DisplayName = name, Number = "81" + id.ToString("D5"),
             DeviceId = state.NewId(), DeviceName = name, Email = Str(b, "email")
         });
         return new { };
@@ -315,7 +316,11 @@ app.MapGet(P + "account/info/validate", (HttpRequest r) => Run(() =>
         {
             throw new CloudError(400, CloudState.BAD_PARAMETER, "not an email");
         }
-        return state.Accounts.Any(a => a.Email == mail) ? throw new CloudError(400, CloudState.EMAIL_EXISTS, "email in use") : new { };
+        // No key comes with it: the signed-in caller, whose own address is no conflict, is the one
+        // whose key was last used from this address.
+        string key = state.LastKeys.GetValueOrDefault(r.HttpContext.Connection.RemoteIpAddress.ToString(), "");
+        long own = state.Sessions.TryGetValue(key, out var caller) && caller.Kind == "user" ? caller.Id : 0;
+        return state.Accounts.Any(a => a.Id != own && a.Email == mail) ? throw new CloudError(400, CloudState.EMAIL_EXISTS, "email in use") : new { };
     }
     if (type == "1")
     {
@@ -373,7 +378,7 @@ app.MapPost(P + "buffet/contacts3", async (HttpRequest r) =>
                     admin = new { phone = state.Enterprise["adminPhone"]?.ToString(), name = state.Enterprise["adminName"]?.ToString() },
                     add = new
                     {
-                        users = state.Accounts.Select(a => new { id = a.Id.ToString(), uId = a.Id.ToString(), pic = "", cCode = "86", phone = a.Login, name = a.DisplayName, nameCode = a.DisplayName.ToLowerInvariant() }),
+                        users = state.Accounts.Select(a => new { id = a.Id.ToString(), uId = a.Id.ToString(), pic = "", cCode = a.Login.Split('-')[0], phone = a.Login.Split('-')[1], name = a.DisplayName, nameCode = a.DisplayName.ToLowerInvariant() }),
                         nemos = state.RoomDevices.Select(d => new { id = d.Id.ToString(), systemId = d.Sn, number = d.Number, adminName = "", avatar = "", name = d.DisplayName, nameCode = d.DisplayName.ToLowerInvariant(), type = 7, callUri = d.Number + "@HARD" }),
                         groups = Array.Empty<object>(),
                         h323s = Array.Empty<object>()
@@ -386,8 +391,16 @@ app.MapPost(P + "buffet/contacts3", async (HttpRequest r) =>
 });
 app.MapGet("/api/rest/crtt2", () => Run(() => new { time = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() + state.ClockOffsetMs }));
 app.MapGet("/api/rest/version", (HttpRequest r) => Run(() =>
-    state.Versions.TryGetValue(r.Query["platform"].ToString(), out var version) ? version
-        : throw new CloudError(404, CloudState.NOT_FOUND, "unknown platform")));
+{
+    var version = state.Versions.TryGetValue(r.Query["platform"].ToString(), out var v) ? v.DeepClone().AsObject()
+        : throw new CloudError(404, CloudState.NOT_FOUND, "unknown platform");
+    version["appUrl"] = "https://localhost:" + Port(r) + version["appUrl"];
+    return version;
+}));
+app.MapGet("/download/{file}", (string file) => Run(() =>
+    state.Versions.Values.Any(v => v["appUrl"]?.ToString() == "/download/" + file)
+        ? Results.Bytes(System.Text.Encoding.UTF8.GetBytes("installer placeholder"), "application/octet-stream", file)
+        : throw new CloudError(404, CloudState.NOT_FOUND, "no such file")));
 
 // ---- in a meeting
 IResult Hand(HttpRequest r, string hand) => Run(() =>
@@ -435,7 +448,7 @@ app.MapPost(P + "sdk/login", async (HttpRequest r) =>
         {
             throw new CloudError(400, CloudState.PASSWORD_WRONG, "wrong password");
         }
-        string key = state.IssueKey("sdk", user.Id, user.DisplayName);
+        string key = state.IssueKey("sdk", user.Id);
         return new
         {
             id = user.Id,
@@ -494,8 +507,59 @@ app.MapPost(P + "eventReport", async (HttpRequest r) =>
     return Run(() => b.Count > 0 ? new { } : throw new CloudError(400, CloudState.BAD_PARAMETER, "empty report"));
 });
 
+// ---- web pages: what the server config's /page/... addresses show, each with the links that its
+// window in the program intercepts.
+string Html(string text) => System.Net.WebUtility.HtmlEncode(text);
+string Link(string href, string text) => "<p><a href=\"" + Html(href) + "\">" + Html(text) + "</a></p>";
+string NumberForm(string action, string label, string options = "") =>
+    "<form action=\"" + action + "\"><input name=\"number\"> " + options + "<input type=\"submit\" value=\"" + label + "\"></form>";
+IResult Page(string title, string body) => Results.Content("<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>" + Html(title)
+    + "</title></head><body><h1>" + Html(title) + "</h1>" + body + "</body></html>", "text/html");
+IEnumerable<Room> OwnRooms(HttpRequest r)
+{
+    long id = state.AccountOf(state.Auth(r)).Id;
+    return state.Rooms.Where(room => room.OwnerId == id).ToList();
+}
+// A link that opens the room's meeting page in the program's player window or the browser.
+string Play(HttpRequest r, string link, Room room) => link + "?url=" + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(
+    "https://localhost:" + Port(r) + "/page/meeting?number=" + room.Number));
+// A live is held in one of the account's meeting rooms, under the room's id.
+Room Live(HttpRequest r) => state.Rooms.FirstOrDefault(room => room.Id == r.Query["liveId"]) ?? throw new CloudError(404, CloudState.NOT_FOUND, "unknown live");
+app.MapGet("/page/join", () => Page("Join a meeting", NumberForm("torrera://call", "Join",
+        "<label><input type=\"checkbox\" name=\"autoMute\" value=\"true\">mute</label> <label><input type=\"checkbox\" name=\"closeCamera\" value=\"true\">camera off</label> ")
+    + NumberForm("torrera://sharecontent", "Share content")));
+app.MapGet("/page/host", (HttpRequest r) => Run(() => Page("Host a meeting",
+    string.Concat(OwnRooms(r).Select(room => Link("torrera://hostmeeting?number=" + room.Number, room.DisplayName))))));
+app.MapGet("/page/invite", (HttpRequest r) => Run(() => Page("Start a meeting",
+    string.Concat(OwnRooms(r).Select(room => Link("torrera://call?number=" + room.Number, room.DisplayName))))));
+app.MapGet("/page/schedule", (HttpRequest r) => Run(() => Page("Scheduled meetings",
+    Link("schedule/edit?openDialog=true", "Schedule a meeting") + string.Concat(OwnRooms(r).Select(room =>
+        Link("obnerex-call://join?nemoNumber=" + room.Number + "&scheduledMeetingId=" + room.Id + "&password=" + room.Password, "Join " + room.DisplayName)
+        + Link("obnerex-controlmeeting://control?conferenceRoomNumber=" + room.Number + "&scheduledMeetingId=" + room.Id + "&title=" + Uri.EscapeDataString(room.DisplayName),
+            "Control " + room.DisplayName))))));
+app.MapGet("/page/schedule/edit", () => Page("Schedule a meeting", Link("?closeDialog=true", "Done")));
+app.MapGet("/page/calendar", (HttpRequest r) => Run(() => Page("My meetings",
+    string.Concat(OwnRooms(r).Select(room => Link(Play(r, "obnerex-open://play", room), room.DisplayName))))));
+app.MapGet("/page/share", (HttpRequest r) => Run(() => Page("Share centre", string.Concat(OwnRooms(r).Select(room =>
+    Link(Play(r, "obnerex-open://play", room), room.DisplayName) + Link(Play(r, "torrera://openbrowser", room), room.DisplayName + " in the browser"))))));
+app.MapGet("/page/meeting", (HttpRequest r) => Run(() =>
+{
+    var room = state.FindRoom(r.Query["number"]) ?? throw new CloudError(404, CloudState.NOT_FOUND, "unknown meeting");
+    return Page(room.DisplayName, "<p>Meeting number " + Html(room.Number) + "</p>");
+}));
+app.MapGet("/page/control", (HttpRequest r) => Page("Meeting control", "<p>Meeting number " + Html(r.Query["conferenceNo"]) + "</p>"));
+app.MapGet("/page/live/list", (HttpRequest r) => Run(() => Page("Lives", string.Concat(state.Rooms.Where(room => room.OwnerId.ToString() == r.Query["uid"])
+    .Select(room => Link("/live/liveVideo/pcclient/manage?liveId=" + room.Id, room.DisplayName))))));
+app.MapGet("/page/live/manage", (HttpRequest r) => Run(() =>
+{
+    var room = Live(r);
+    return Page(room.DisplayName, Link("torrera://startlive?liveId=" + room.Id + "&number=" + room.Number, "Start the live")
+        + Link("/live/liveVideo/pcclient/control?liveId=" + room.Id, "Live control"));
+}));
+app.MapGet("/page/live/control", (HttpRequest r) => Run(() => Page("Live control", "<p>" + Html(Live(r).DisplayName) + "</p>")));
+
 // ---- test-only views into the state
-app.MapGet("/test/lastcode", (HttpRequest r) => Run(() => Results.Text(state.LastCode.GetValueOrDefault(r.Query["phone"].ToString(), ""))));
+app.MapGet("/test/lastcode", (HttpRequest r) => Run(() => Results.Text(state.LastCode.GetValueOrDefault(CloudState.Phone(r.Query["phone"]), ""))));
 app.MapGet("/test/hand", (HttpRequest r) => Run(() => Results.Text(state.Hands.GetValueOrDefault(r.Query["meetingId"] + "/" + r.Query["di"], ""))));
 app.MapPost("/test/clock", (HttpRequest r) => Run(() => { state.ClockOffsetMs = long.Parse(r.Query["offsetMinutes"]) * 60000; return new { }; }));
 

@@ -1,9 +1,11 @@
 // Stand-in for the meeting cloud's push server, whiteboard channel and content source.
 // Push: /websocket/message?securityKey=..&deviceType=.. ; a second connection of the same account
 // makes the server refuse the earlier one (E_LOGIN_FROM_OTHER_DEVICE) and close it; "callMsg"
-// signalling is relayed to the other connected clients.
-// Whiteboard: /whiteboard/{id}?securityKey=.. ; "line" and "clear" go to the other members of that
-// whiteboard, each line stamped with its sender's id ("id@DESK", "id@BRUCE" for deviceType 7).
+// signalling is relayed to the other connected clients. The notices that other parties (a meeting's
+// host, the web portal, an administrator) push are sent by the test-only POST /test/push?id=<account
+// id>, whose body is the message.
+// Whiteboard: /whiteboard/{id}?securityKey=.. ; "line" goes to the other members of that whiteboard,
+// stamped with its sender's id ("id@DESK", "id@BRUCE" for deviceType 7), "clear" to every member.
 // Content source: the last image posted to upload, its size and sequence through query/querySize.
 // Every message is {"type":"...","content":...}.
 using System.Net.WebSockets;
@@ -97,20 +99,35 @@ public static class Push
                 {
                     return;
                 }
-                List<Client> others;
+                List<Client> recipients;
                 lock (boards)
                 {
-                    others = boards[id].Where(c => c != client).ToList();
+                    recipients = boards[id].Where(c => c != client || type == "clear").ToList();
                 }
-                foreach (Client other in others)
+                foreach (Client recipient in recipients)
                 {
-                    await Send(other, text);
+                    await Send(recipient, text);
                 }
             });
             lock (boards)
             {
                 boards[id].Remove(client);
             }
+        });
+
+        app.MapPost("/test/push", async (HttpRequest request) =>
+        {
+            string text = await new StreamReader(request.Body).ReadToEndAsync();
+            List<Client> clients;
+            lock (pushClients)
+            {
+                clients = pushClients.Where(c => c.Account == request.Query["id"]).ToList();
+            }
+            foreach (Client client in clients)
+            {
+                await Send(client, text);
+            }
+            return Results.Text(clients.Count.ToString());
         });
 
         app.MapPost("/contentsource/rest/v1/upload", async (HttpRequest request) =>

@@ -206,6 +206,27 @@ namespace VellaLix.Tests
         }
 
         [Fact]
+        public void Register_InTheLoginWindowsPlusCodeForm()
+        {
+            TestObserver observer = new TestObserver();
+            IGalvelioService service = TestService.Create(observer);
+            string number = newPhone();
+            string phone = "+86-" + number;
+            service.restVerficationCode(phone, true);
+            Assert.Equal(RestAPIResults.REST_API_SUCCESS, result(observer.Wait("onRestGetVerficationCodeResult"), 0));
+            string code = cloud("GET", "/test/lastcode?phone=" + number);
+
+            service.restVerifyVerficationCode(phone, code);
+            Assert.Equal(RestAPIResults.REST_API_SUCCESS, result(observer.Wait("onRestVerifyVerficationCodeResult"), 0));
+            service.restRegisterAccountCode(phone, "Frank", "secret5", "", code);
+            Assert.Equal(RestAPIResults.REST_API_SUCCESS, result(observer.Wait("onRestRegisterResult"), 0));
+
+            service.restLogin(number, "secret5");
+            Assert.Equal(RestAPIResults.REST_API_SUCCESS, result(observer.Wait("onRestLoginResult"), 0));
+            Assert.Equal("86-" + number, ((UserProfile)observer.Wait("onRestUserProfileChanged")[0]).cellPhone);
+        }
+
+        [Fact]
         public void ChangePassword_WithOldPasswordAndWithCode()
         {
             TestObserver observer = new TestObserver();
@@ -227,6 +248,20 @@ namespace VellaLix.Tests
         }
 
         [Fact]
+        public void ResetPassword_InTheLoginWindowsPlusCodeForm()
+        {
+            TestObserver observer = new TestObserver();
+            IGalvelioService service = TestService.Create(observer);
+            string phone = "+86-" + BOB;
+            service.restVerficationCode(phone, false);
+            Assert.Equal(RestAPIResults.REST_API_SUCCESS, result(observer.Wait("onRestGetVerficationCodeResult"), 0));
+            service.restModifyPassword("", "secret2", phone, cloud("GET", "/test/lastcode?phone=" + BOB));
+            Assert.Equal(RestAPIResults.REST_API_SUCCESS, result(observer.Wait("onRestChangedPasswordResult"), 1));
+            service.restLogin(phone, "secret2");
+            Assert.Equal(RestAPIResults.REST_API_SUCCESS, result(observer.Wait("onRestLoginResult"), 0));
+        }
+
+        [Fact]
         public void EnterpriseContacts_ListTheAccounts()
         {
             TestObserver observer = new TestObserver();
@@ -237,6 +272,18 @@ namespace VellaLix.Tests
             UserItem[] users = ((EntContResponse)args[0]).enterprises[0].add.users;
             Assert.Contains(users, u => u.name == "Alice");
             Assert.Contains(users, u => u.name == "Bob");
+        }
+
+        [Fact]
+        public void CallingAPersonContact_ItsPhoneGivesItsAppNumber()
+        {
+            TestObserver observer = new TestObserver();
+            IGalvelioService service = login(observer, ALICE, "secret1");
+            service.restGetEnterpriseContacts();
+            UserItem[] users = ((EntContResponse)observer.Wait("onRestEnterpriseContactsResult")[0]).enterprises[0].add.users;
+            service.restGetCallUrlInfo(Array.Find(users, u => u.name == "Bob").phone);
+            CallUrlInfoResponse info = (CallUrlInfoResponse)observer.Wait("onRestCallUrlInfo")[0];
+            Assert.Equal("8100002@SOFT", info.callUrl);
         }
 
         [Fact]
@@ -340,6 +387,17 @@ namespace VellaLix.Tests
             Assert.Equal(RestAPIResults.REST_API_VERIFICATION_EMAIL_EXIST, result(observer.Wait("onRestCheckRegisterFormatResult"), 0));
             service.restBindEmail("alice@example.com");
             Assert.Equal(RestAPIResults.REST_API_VERIFICATION_EMAIL_EXIST, result(observer.Wait("onRestBindEmailResult"), 0));
+        }
+
+        [Fact]
+        public void CheckRegisterFormat_OwnEmailIsNotInUse()
+        {
+            TestObserver observer = new TestObserver();
+            IGalvelioService service = login(observer, ALICE, "secret1");
+            // The settings page's "verify e-mail" comes after what the login fetches.
+            observer.Wait("onRestServerConfigChanged");
+            service.restCheckRegisterFormat(0, Convert.ToBase64String(Encoding.UTF8.GetBytes("alice@example.com")));
+            Assert.Equal(RestAPIResults.REST_API_SUCCESS, result(observer.Wait("onRestCheckRegisterFormatResult"), 0));
         }
 
         [Fact]

@@ -137,6 +137,26 @@ namespace VellaLix.Tests
         }
 
         [Fact]
+        public void PushedScheduleEventReachesTheObserver()
+        {
+            TestObserver observer = new TestObserver();
+            IGalvelioService service = LoggedIn(observer);
+            service.accessServerConnect();
+            Assert.True(((WSConnectionStatus)observer.Wait("onAccessServerConnChanged")[0]).IsConnected);
+
+            // Sent as a meeting's host would, once the stand-in holds the connection.
+            string message = "{\"type\":\"scheduleEvent\",\"content\":{\"event\":{\"id\":\"ev-1\",\"title\":\"Weekly\",\"meetingRoomNumber\":\"9100001\",\"password\":\"1234\"},\"eventType\":\"STARTED\"}}";
+            WebClient web = new WebClient();
+            for (int i = 0; i < 50 && web.UploadString("https://" + TestService.Server + "/test/push?id=1001", message) == "0"; i++)
+            {
+                Thread.Sleep(100);
+            }
+            object[] notified = observer.Wait("onAccessServerScheduleEventNotify");
+            Assert.Equal("9100001", ((ScheduledEvent)notified[0]).meetingRoomNumber);
+            Assert.Equal(ScheduledEventType.STARTED, notified[1]);
+        }
+
+        [Fact]
         public void WhiteboardLinesReachTheOtherSide()
         {
             TestObserver observer = new TestObserver();
@@ -162,6 +182,19 @@ namespace VellaLix.Tests
                 Assert.EndsWith("@DESK", drawn.id);
                 Assert.Equal(6.0, drawn.p[0].y);
             }
+        }
+
+        [Fact]
+        public void WhiteboardClearComesBackToTheSender()
+        {
+            TestObserver observer = new TestObserver();
+            IGalvelioService service = LoggedIn(observer);
+            service.startWhiteboard(Call(service, observer), "{\"id\":\"wb-2\",\"width\":1280,\"height\":720}");
+            observer.Wait("onWhiteboardOpened");
+
+            service.clearWhiteboard();
+
+            observer.Wait("onWhiteboardAllLinesCleared");
         }
 
         [Fact]
