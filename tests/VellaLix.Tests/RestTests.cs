@@ -151,19 +151,23 @@ namespace VellaLix.Tests
         {
             TestObserver observer = new TestObserver();
             IGalvelioService service = TestService.Create(observer);
-            string phone = newPhone();
+            string number = newPhone();
+            // The login window's form of a phone; the account signs in with the plain number too.
+            string phone = "+86-" + number;
             service.restVerficationCode(phone, true);
             Assert.Equal(RestAPIResults.REST_API_SUCCESS, result(observer.Wait("onRestGetVerficationCodeResult"), 0));
-            string code = cloud("GET", "/test/lastcode?phone=" + phone);
+            string code = cloud("GET", "/test/lastcode?phone=" + number);
 
             service.restVerifyVerficationCode(phone, code);
             Assert.Equal(RestAPIResults.REST_API_SUCCESS, result(observer.Wait("onRestVerifyVerficationCodeResult"), 0));
             service.restRegisterAccountCode(phone, "Carol", "secret3", "", code);
             Assert.Equal(RestAPIResults.REST_API_SUCCESS, result(observer.Wait("onRestRegisterResult"), 0));
 
-            service.restLogin(phone, "secret3");
+            service.restLogin(number, "secret3");
             Assert.Equal(RestAPIResults.REST_API_SUCCESS, result(observer.Wait("onRestLoginResult"), 0));
-            Assert.Equal("Carol", ((UserProfile)observer.Wait("onRestUserProfileChanged")[0]).displayName);
+            UserProfile profile = (UserProfile)observer.Wait("onRestUserProfileChanged")[0];
+            Assert.Equal("Carol", profile.displayName);
+            Assert.Equal("86-" + number, profile.cellPhone);
         }
 
         [Fact]
@@ -171,7 +175,7 @@ namespace VellaLix.Tests
         {
             TestObserver observer = new TestObserver();
             IGalvelioService service = TestService.Create(observer);
-            service.restVerficationCode(ALICE, true);
+            service.restVerficationCode("+86-" + ALICE, true);
             Assert.Equal(RestAPIResults.REST_API_VERIFICATION_CODE_ERROR_ALREADY_EXISTED, result(observer.Wait("onRestGetVerficationCodeResult"), 0));
             service.restVerficationCode(newPhone(), false);
             Assert.Equal(RestAPIResults.REST_API_VERIFICATION_CODE_ERROR_NOT_REGISTERED, result(observer.Wait("onRestGetVerficationCodeResult"), 0));
@@ -200,12 +204,14 @@ namespace VellaLix.Tests
             Assert.Equal("secret2b", changed[0]);
             Assert.Equal(RestAPIResults.REST_API_SUCCESS, result(changed, 1));
 
-            // Forgotten password: reset with a code, which also puts the seed password back.
-            service.restVerficationCode(BOB, false);
+            // Forgotten password, in the login window's form of the phone: reset with a code, which
+            // also puts the seed password back.
+            string phone = "+86-" + BOB;
+            service.restVerficationCode(phone, false);
             Assert.Equal(RestAPIResults.REST_API_SUCCESS, result(observer.Wait("onRestGetVerficationCodeResult"), 0));
-            service.restModifyPassword("", "secret2", BOB, cloud("GET", "/test/lastcode?phone=" + BOB));
+            service.restModifyPassword("", "secret2", phone, cloud("GET", "/test/lastcode?phone=" + BOB));
             Assert.Equal(RestAPIResults.REST_API_SUCCESS, result(observer.Wait("onRestChangedPasswordResult"), 1));
-            service.restLogin(BOB, "secret2");
+            service.restLogin(phone, "secret2");
             Assert.Equal(RestAPIResults.REST_API_SUCCESS, result(observer.Wait("onRestLoginResult"), 0));
         }
 
@@ -220,6 +226,18 @@ namespace VellaLix.Tests
             UserItem[] users = ((EntContResponse)args[0]).enterprises[0].add.users;
             Assert.Contains(users, u => u.name == "Alice");
             Assert.Contains(users, u => u.name == "Bob");
+        }
+
+        [Fact]
+        public void CallingAPersonContact_ItsPhoneGivesItsAppNumber()
+        {
+            TestObserver observer = new TestObserver();
+            IGalvelioService service = login(observer, ALICE, "secret1");
+            service.restGetEnterpriseContacts();
+            UserItem[] users = ((EntContResponse)observer.Wait("onRestEnterpriseContactsResult")[0]).enterprises[0].add.users;
+            service.restGetCallUrlInfo(Array.Find(users, u => u.name == "Bob").phone);
+            CallUrlInfoResponse info = (CallUrlInfoResponse)observer.Wait("onRestCallUrlInfo")[0];
+            Assert.Equal("8100002@SOFT", info.callUrl);
         }
 
         [Fact]
@@ -328,6 +346,17 @@ namespace VellaLix.Tests
             Assert.Equal(RestAPIResults.REST_API_VERIFICATION_EMAIL_EXIST, result(observer.Wait("onRestCheckRegisterFormatResult"), 0));
             service.restBindEmail("alice@example.com");
             Assert.Equal(RestAPIResults.REST_API_VERIFICATION_EMAIL_EXIST, result(observer.Wait("onRestBindEmailResult"), 0));
+        }
+
+        [Fact]
+        public void CheckRegisterFormat_OwnEmailIsNotInUse()
+        {
+            TestObserver observer = new TestObserver();
+            IGalvelioService service = login(observer, ALICE, "secret1");
+            // The settings page's "verify e-mail" comes after what the login fetches.
+            observer.Wait("onRestServerConfigChanged");
+            service.restCheckRegisterFormat(0, Convert.ToBase64String(Encoding.UTF8.GetBytes("alice@example.com")));
+            Assert.Equal(RestAPIResults.REST_API_SUCCESS, result(observer.Wait("onRestCheckRegisterFormatResult"), 0));
         }
 
         [Fact]
