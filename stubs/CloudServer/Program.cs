@@ -37,6 +37,8 @@ async Task<JsonObject> Body(HttpRequest request)
 
 string Str(JsonObject o, string name) => o[name]?.ToString() ?? "";
 int Port(HttpRequest request) => request.Host.Port ?? request.HttpContext.Connection.LocalPort;
+// This cloud's own https address, as the client reaches it.
+string Https(HttpRequest request) => "https://localhost:" + Port(request);
 
 object LoginReply(Account a, string key) => new
 {
@@ -117,7 +119,7 @@ app.MapGet(P + "getServerConfig", (HttpRequest r) => Run(() =>
 {
     state.Auth(r);
     int port = Port(r);
-    string https = "https://localhost:" + port, page = https + "/page/";
+    string https = Https(r), page = https + "/page/";
     return new
     {
         accessServer = "wss://localhost:" + port, logServer = https, contentSourceServer = https, vodUpload = https, aiUpload = https,
@@ -394,7 +396,7 @@ app.MapGet("/api/rest/version", (HttpRequest r) => Run(() =>
 {
     var version = state.Versions.TryGetValue(r.Query["platform"].ToString(), out var v) ? v.DeepClone().AsObject()
         : throw new CloudError(404, CloudState.NOT_FOUND, "unknown platform");
-    version["appUrl"] = "https://localhost:" + Port(r) + version["appUrl"];
+    version["appUrl"] = Https(r) + version["appUrl"];
     return version;
 }));
 app.MapGet("/download/{file}", (string file) => Run(() =>
@@ -422,13 +424,13 @@ app.MapGet(P + "recording/authorization", (HttpRequest r) => Run(() =>
     var account = state.AccountOf(state.Auth(r));
     string number = r.Query["confNumber"];
     var room = state.FindRoom(number) ?? throw new CloudError(404, CloudState.NOT_FOUND, "unknown meeting");
-    return new { authorize = room.OwnerId == account.Id, recordingUrl = "https://localhost:" + Port(r) + "/recordings/" + number };
+    return new { authorize = room.OwnerId == account.Id, recordingUrl = Https(r) + "/recordings/" + number };
 }));
 app.MapGet(P + "charge/storage", (HttpRequest r) => Run(() =>
 {
     var account = state.AccountOf(state.Auth(r));
     string url = r.Query["recordingUrl"];
-    if (!url.StartsWith("https://localhost:" + Port(r) + "/recordings/"))
+    if (!url.StartsWith(Https(r) + "/recordings/"))
     {
         throw new CloudError(400, CloudState.BAD_PARAMETER, "not a recording of this cloud");
     }
@@ -485,7 +487,7 @@ app.MapPost(P + "sdk/conference", async (HttpRequest r) =>
             Password = (bool?)b["requirePassword"] == true ? Random.Shared.Next(1000, 10000).ToString() : ""
         };
         state.Rooms.Add(room);
-        return new { meetingNumber = room.Number, password = room.Password, shareUrl = "https://localhost:" + Port(r) + "/share/" + room.Number };
+        return new { meetingNumber = room.Number, password = room.Password, shareUrl = Https(r) + "/share/" + room.Number };
     });
 });
 
@@ -522,7 +524,7 @@ IEnumerable<Room> OwnRooms(HttpRequest r)
 }
 // A link that opens the room's meeting page in the program's player window or the browser.
 string Play(HttpRequest r, string link, Room room) => link + "?url=" + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(
-    "https://localhost:" + Port(r) + "/page/meeting?number=" + room.Number));
+    Https(r) + "/page/meeting?number=" + room.Number));
 // A live is held in one of the account's meeting rooms, under the room's id.
 Room Live(HttpRequest r) => state.Rooms.FirstOrDefault(room => room.Id == r.Query["liveId"]) ?? throw new CloudError(404, CloudState.NOT_FOUND, "unknown live");
 app.MapGet("/page/join", () => Page("Join a meeting", NumberForm("torrera://call", "Join",
