@@ -3006,11 +3006,11 @@ namespace FenmeVex
         }
 
         /// <summary>
-        /// userList.Count is read before the null check, so a null list throws in the log line.
+        /// A null list is logged as size 0 and ignored.
         /// </summary>
         public void onDBGetLoginUserListResult(List<DBLoginUserInfo> userList)
         {
-            log.Info("onGetLoginUserListResult size: " + userList.Count);
+            log.Info("onGetLoginUserListResult size: " + (userList == null ? 0 : userList.Count));
             if (userList != null && userList.Count != 0)
             {
                 mAppDispatcher.BeginInvoke((Action)(() =>
@@ -3355,18 +3355,19 @@ namespace FenmeVex
         }
 
         /// <summary>
-        /// Returns true whenever Send does not throw, even for a timeout or unreachable reply. Only
-        /// exceptions count as failure. Waits up to 1000 ms.
+        /// Returns true only for a reply with status Success; a timeout, an unreachable reply or an
+        /// exception counts as failure. Waits up to 1000 ms.
         /// </summary>
         public static bool IsPingIP(string strIP)
         {
             try
             {
                 //创建Ping对象
-                Ping ping = new Ping();
-                //设置超时
-                ping.Send(strIP, 1000);
-                return true;
+                using (Ping ping = new Ping())
+                {
+                    //设置超时
+                    return ping.Send(strIP, 1000).Status == IPStatus.Success;
+                }
             }
             catch
             {
@@ -3456,7 +3457,7 @@ namespace FenmeVex
                                 + ", pktNum: " + result.recvDetail[i].pktNum + ", rtt: " + result.recvDetail[i].rtt);
                     }
 
-                    log.Info("---net test result--- sendDetail.length: " + result.recvDetail.Length);
+                    log.Info("---net test result--- sendDetail.length: " + result.sendDetail.Length);
                     for (int i = 0; i < result.sendDetail.Length; ++i)
                     {
                         log.Info("---net test result---: sendDetail bandWidth: " + result.sendDetail[i].bandwidth + ", setBandwidth: " + result.sendDetail[i].setBandwidth + ", jitter: "

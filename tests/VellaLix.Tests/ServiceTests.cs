@@ -105,6 +105,26 @@ namespace VellaLix.Tests
         }
 
         [Fact]
+        public void CrashUploadMarksOnlyTheDumpsItSent()
+        {
+            TestObserver observer = new TestObserver();
+            string appData = Path.Combine(Path.GetTempPath(), "vellalix-" + Guid.NewGuid().ToString("N"));
+            string logFolder = Path.Combine(appData, "log");
+            Directory.CreateDirectory(Path.Combine(logFolder, "old"));
+            File.WriteAllText(Path.Combine(logFolder, "client.log"), "a log line");
+            File.WriteAllText(Path.Combine(logFolder, "crash.dmp"), "a dump");
+            // Only the top level of the log folder is packed.
+            File.WriteAllText(Path.Combine(logFolder, "old", "earlier.dmp"), "a dump");
+            IGalvelioService service = LoggedIn(observer, appData);
+
+            service.logMgrUpdateLogServer();
+
+            Assert.True((bool)observer.Wait("onLogUploadResult")[0]);
+            Assert.True(File.Exists(Path.Combine(logFolder, "crash_upload.dmp")));
+            Assert.True(File.Exists(Path.Combine(logFolder, "old", "earlier.dmp")));
+        }
+
+        [Fact]
         public void PushConnectsAndIsKickedOutBySecondLogin()
         {
             TestObserver observer = new TestObserver();

@@ -52,6 +52,11 @@ namespace FenmeVex.View
 
         private void Yes_Button_Click(object sender, RoutedEventArgs e)
         {
+            // The new password may have been edited after the confirmation was checked.
+            if ( tbNewPassword.Password != tbNewPasswordEnsure.Password )
+            {
+                mNewPasswordEnsureCorrect = false;
+            }
             // The request is sent only when all three checks passed; the hint blocks below then
             // find every flag true and show nothing.
             if ( mCurrentPasswordCorrect && mNewPasswordCorrect && mNewPasswordEnsureCorrect )
@@ -119,8 +124,8 @@ namespace FenmeVex.View
 
         private void tbNewPasswordEnsure_LostFocus(object sender, RoutedEventArgs e)
         {
-            // Compared only when the confirmation box loses focus; editing the new password
-            // afterwards does not update this flag.
+            // Compared when the confirmation box loses focus; OK compares the two boxes again, in
+            // case the new password was edited afterwards.
             string sPasswordFromUser = tbNewPassword.Password;
             string sPasswordEnsured = tbNewPasswordEnsure.Password;
             if ( sPasswordFromUser != sPasswordEnsured )

@@ -379,8 +379,12 @@ namespace FenmeVex.View
         /// <param name="e">未使用</param>
         private void Window_Closed(object sender, EventArgs e)
         {
-            // Restores the owner's shadow and stops the bandwidth test so that it does not keep
-            // running after the window goes away.
+            // Restores the owner's shadow and stops the bandwidth test and the progress timer so
+            // that they do not keep running after the window goes away.
+            if (mTimer != null)
+            {
+                mTimer.Stop();
+            }
             AppUIState.getIntance().SetMainWindowShadow(1.0);//恢复登录窗口阴影
             AppUIState.getIntance().NetTestStop();
             Close();

@@ -85,10 +85,10 @@ namespace FenmeVex.View
         {
             int tcpType = ProxySetCB.SelectedIndex;
             int udpType = UDPProxySetCB.SelectedIndex;
-            // A manual proxy with an empty host or port ignores OK and leaves the window open
-            // without a message.
-            if ((tcpType == 1 && (ProxyHostTB.Text == string.Empty || ProxyPortTB.Text == string.Empty)) || 
-                (udpType == 1 && (UDPProxyHostTB.Text == string.Empty || UDPProxyPortTB.Text == string.Empty)))
+            // A manual proxy with an empty host or a port that is not a number ignores OK and
+            // leaves the window open without a message.
+            if ((tcpType == 1 && (ProxyHostTB.Text == string.Empty || !int.TryParse(ProxyPortTB.Text, out _))) || 
+                (udpType == 1 && (UDPProxyHostTB.Text == string.Empty || !int.TryParse(UDPProxyPortTB.Text, out _))))
             {
                 return;
             }
@@ -110,13 +110,12 @@ namespace FenmeVex.View
                 NemoServiceFactory.getNemoService().setWebProxy(string.Empty, -1);
             }
             else if ((tcpType != mProxyInfo.type && tcpType == 1) || 
-                (tcpType == mProxyInfo.type && (ProxyHostTB.Text != mProxyInfo.host || ProxyPortTB.Text != mProxyInfo.port.ToString())))
+                (tcpType == mProxyInfo.type && tcpType == 1 && (ProxyHostTB.Text != mProxyInfo.host || ProxyPortTB.Text != mProxyInfo.port.ToString())))
             {
                 mIsCfgChanged = true;
                 mProxyInfo.type = tcpType;
                 mProxyInfo.host = ProxyHostTB.Text;
-                // Convert.ToInt32 throws on a port that is not a number, and nothing here catches
-                // it.
+                // The port was checked to be a number above.
                 mProxyInfo.port = Convert.ToInt32(ProxyPortTB.Text);
                 NemoServiceFactory.getNemoService().setWebProxy(mProxyInfo.host, mProxyInfo.port);
             }
@@ -128,7 +127,7 @@ namespace FenmeVex.View
                 NemoServiceFactory.getNemoService().setMediaProxy(string.Empty, -1);
             }
             else if ((udpType != mProxyInfo.udpType && udpType == 1) || 
-                (udpType == mProxyInfo.udpType && (UDPProxyHostTB.Text != mProxyInfo.udpHost || UDPProxyPortTB.Text != mProxyInfo.udpPort.ToString())))
+                (udpType == mProxyInfo.udpType && udpType == 1 && (UDPProxyHostTB.Text != mProxyInfo.udpHost || UDPProxyPortTB.Text != mProxyInfo.udpPort.ToString())))
             {
                 mIsCfgChanged = true;
                 mProxyInfo.udpType = udpType;

@@ -200,6 +200,7 @@ namespace FenmeVex.View
             }
             else if (tbRegisterPassword.Text.Length < 6 || tbRegisterPassword.Text.Length > 16)
             {
+                tbRegisterNameErrorHint.Visibility = Visibility.Hidden;
                 tbRegisterPasswordErrorHint.Visibility = Visibility.Visible;
             }
             else

@@ -96,18 +96,16 @@ namespace FenmeVex.View
                 return;
             }
 
-            // A removed device clears the saved ID, so the check falls back to the device with the
-            // communications role and saves it.
+            // On removal the check keeps the saved device when it is still present, else falls
+            // back to the device with the communications role and saves it.
             if (evt == MediaDevEventManaged.MEDIA_DEV_REMOVED)
             {
                 switch (type)
                 {
                     case MediaDevTypeManaged.MEDIA_DEV_AUDIO_IN:
-                        mAppSettngsInfo.audioInID = string.Empty;
                         CheckAudioInDevice();
                         break;
                     case MediaDevTypeManaged.MEDIA_DEV_AUDIO_OUT:
-                        mAppSettngsInfo.audioOutID = string.Empty;
                         CheckAudioOutDevice();
                         break;
                     default:
@@ -123,6 +121,12 @@ namespace FenmeVex.View
             {
                 case MediaDevTypeManaged.MEDIA_DEV_AUDIO_IN:
                     InitAudioInDeviceList();                
+                    // A microphone is back after the level bar was hidden for want of one.
+                    if (AudioInputPB.Visibility == Visibility.Collapsed && audioInDeviceList.Length > 0)
+                    {
+                        AudioInputPB.Visibility = Visibility.Visible;
+                        Init();
+                    }
                     break;
                 case MediaDevTypeManaged.MEDIA_DEV_AUDIO_OUT:
                     InitAudioOutDeviceList();

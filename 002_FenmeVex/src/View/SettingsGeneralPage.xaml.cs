@@ -110,8 +110,10 @@ namespace FenmeVex.View
         {
             if (result == RestAPIResults.REST_API_SUCCESS)
             {
-                // The profile email is updated only after the server accepts the binding.
+                // The profile email is updated only after the server accepts the binding, and
+                // stays unverified until the server confirms it.
                 mUserProfile.email = tbEmail.Text;
+                mUserProfile.validate = false;
                 AppUIState.getIntance().UserProfile = mUserProfile;
                 AppUIState.getIntance().SetMainWindowShadow(0.7);
                 EmailVerifyWindow verifyWindow = new EmailVerifyWindow(mIsModifyEmail);

@@ -46,6 +46,8 @@ namespace FenmeVex.View
         public void Init()
         {
             mAppSettngsInfo = AppUIState.getIntance().AppSettingsInfo;
+            // Falls back to the first camera, and saves it, when the saved one is gone.
+            CheckVideoInDevice();
             // The flag stays raised while the combo box is refilled, so the SelectionChanged
             // events fired by Clear and SelectedIndex do not re-choose a device or overwrite the
             // saved camera.
@@ -68,8 +70,7 @@ namespace FenmeVex.View
                 log.Info("---video elemt--- DrawCameraVideoLayout");
                 ChooseDevParamManaged chooseParam = new ChooseDevParamManaged();
                 chooseParam.devType = MediaDevTypeManaged.MEDIA_DEV_VIDEO_IN;
-                // Passes the saved ID as it stands, even if that camera is gone;
-                // CheckVideoInDevice is what falls back to the first device.
+                // CheckVideoInDevice above has made the saved ID one of the present cameras.
                 chooseParam.symbolicLink = mAppSettngsInfo.videoInID;
                 chooseParam.vidCapOrdinal = VideoCaptureOrdinalManaged.CAP_ORDINAL_MAIN;
                 NemoServiceFactory.getNemoService().ChooseMediaDev(chooseParam);
@@ -97,9 +98,8 @@ namespace FenmeVex.View
         }
 
         /// <summary>
-        /// Only video-input events matter. On removal the saved ID is cleared first, so
-        /// CheckVideoInDevice never finds a match and always falls back to the first remaining
-        /// device and saves it.
+        /// Only video-input events matter. On removal CheckVideoInDevice keeps the saved camera
+        /// when it is still present, else falls back to the first remaining device and saves it.
         /// </summary>
         public void onMediaDeviceChanged(MediaDevTypeManaged type, MediaDevEventManaged evt)
         {
@@ -111,8 +111,6 @@ namespace FenmeVex.View
             }
             if (evt == MediaDevEventManaged.MEDIA_DEV_REMOVED)
             {
-                mAppSettngsInfo.videoInID = string.Empty;
-
                 CheckVideoInDevice();
 
                 SetAppSettingsInfo();

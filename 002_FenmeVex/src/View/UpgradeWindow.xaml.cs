@@ -70,12 +70,12 @@ namespace FenmeVex.View
         }
 
         /// <summary>
-        /// The caption's close only hides the window, so AppUIState can show it again.
+        /// The caption's close acts as the close button, so AppUIState can show the window again.
         /// </summary>
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
             e.Cancel = true;
-            hideWindow();
+            BtnMainClose_Click(sender, null);
         }
 
         /// <summary>

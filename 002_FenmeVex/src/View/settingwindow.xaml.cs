@@ -77,9 +77,11 @@ namespace FenmeVex.View
         {
             cbShareAudio.IsChecked = AppUIState.getIntance().EnableContentAudio;
             mUserId = AppUIState.getIntance().UserProfile.id.ToString();
-            // This holds the shared AppSettingsInfo object from AppUIState, so the selection
-            // handlers write straight into it even before OK is pressed.
-            mAppSettngsInfo = AppUIState.getIntance().AppSettingsInfo;
+            // A copy of AppUIState's AppSettingsInfo, so the selection handlers change nothing
+            // shared until OK stores it back.
+            DBAppSettingsInfo shared = AppUIState.getIntance().AppSettingsInfo;
+            mAppSettngsInfo = new DBAppSettingsInfo { userId = shared.userId, displayName = shared.displayName,
+                audioInID = shared.audioInID, audioOutID = shared.audioOutID, videoInID = shared.videoInID };
             isInitSelectChanged = true;
 
             InitAudioInDeviceList();

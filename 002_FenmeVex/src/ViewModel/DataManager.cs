@@ -510,9 +510,7 @@ namespace FenmeVex.ViewModel
           CustomerServicePhone = mCustomConfigs.customerServicePhone;
           OfficialSite = mCustomConfigs.officialSite;
           EnableNemoLive = mCustomConfigs.enableLive;
-          // Writes the backing field directly, so no change notification is raised for
-          // EnableShareCenter.
-          mEnableShareCenter = mCustomConfigs.enableShareCenter;
+          EnableShareCenter = mCustomConfigs.enableShareCenter;
         }
       }
     }
@@ -828,9 +826,8 @@ namespace FenmeVex.ViewModel
       set
       {
         this.mHaveNewConf = value;
-        // Either flag also overwrites HaveNewSchedule, so clearing one also clears the shared
-        // badge even if the other flag is still set.
-        HaveNewSchedule = value;
+        // The shared badge stays while either flag is set.
+        HaveNewSchedule = value || mHaveNewLive;
         RaisePropertyChanged("HaveNewConf");
       }
       get
@@ -846,7 +843,7 @@ namespace FenmeVex.ViewModel
       set
       {
         this.mHaveNewLive = value;
-        HaveNewSchedule = value;
+        HaveNewSchedule = value || mHaveNewConf;
         RaisePropertyChanged("HaveNewLive");
       }
       get
@@ -989,14 +986,20 @@ namespace FenmeVex.ViewModel
     }
 
     /// <summary>
-    /// Runs on a thread-pool thread, not the dispatcher. Setting CallState here raises
-    /// PropertyChanged from that thread and then stops the timer through the setter.
+    /// Runs on a thread-pool thread, not the dispatcher, so CallState is set on the dispatcher,
+    /// and only when no other state has stopped this timer in the meantime.
     /// </summary>
     private void OnTimedFailureCleanEvent(Object source, ElapsedEventArgs e)
     {
       // do not clean in hurry.
       // now only show the message for a while.
-      CallState = UserCallState.CallStateInit;
+      AppUIState.getIntance().AppDispatcher.BeginInvoke((Action)(() =>
+      {
+        if (source == failureCleanTimer)
+        {
+          CallState = UserCallState.CallStateInit;
+        }
+      }));
     }
 
     private void stopFailureStartTimer()

@@ -703,7 +703,7 @@ namespace FenmeVex.ViewModel
             {
                 this.failureCleanTimer = new System.Timers.Timer();
                 // System.Timers.Timer raises Elapsed on a thread-pool thread, so the handler sets
-                // LoginState off the UI thread.
+                // LoginState through the app dispatcher.
                 this.failureCleanTimer.Elapsed += OnTimedFailureCleanEvent;
                 this.failureCleanTimer.Interval = FAILURE_CLEAN_INTERVAL;
                 // AutoReset false makes the timer fire once.
@@ -715,7 +715,14 @@ namespace FenmeVex.ViewModel
 
         private void OnTimedFailureCleanEvent(System.Object source, ElapsedEventArgs e)
         {
-            this.LoginState = ELoginState.E_LOGIN_INIT;
+            AppUIState.getIntance().AppDispatcher.BeginInvoke((Action)(() =>
+            {
+                // A new attempt or a reset has stopped this timer in the meantime.
+                if (source == this.failureCleanTimer)
+                {
+                    this.LoginState = ELoginState.E_LOGIN_INIT;
+                }
+            }));
         }
 
         private void stopFailureStartTimer()

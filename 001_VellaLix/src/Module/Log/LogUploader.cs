@@ -13,8 +13,8 @@ namespace VellaLix.Module.Log
 {
     /// <summary>
     /// Collects the log folder into a zip and posts it to the log server. Every upload path runs on
-    /// the handler thread, except updateLogServer and direct calls to startZipUploadLogs, which run
-    /// on the caller's thread.
+    /// the handler thread, except direct calls to startZipUploadLogs, which run on the caller's
+    /// thread.
     /// </summary>
     public class LogUploader
     {
@@ -94,13 +94,13 @@ namespace VellaLix.Module.Log
         }
 
         /// <summary>
-        /// The flag is set only after startZipUploadLogs returns. The result callback is
-        /// asynchronous, so it reads the flag of this request and not the one before it.
+        /// The flag is set before startZipUploadLogs sends, so the asynchronous result callback
+        /// reads the flag of this request and not the one before it.
         /// </summary>
         private void doUpload(string comment, bool fromConsole)
         {
-            startZipUploadLogs(comment);
             uploadFromNconsole = fromConsole;
+            startZipUploadLogs(comment);
         }
 
         /// <summary>
@@ -121,7 +121,7 @@ namespace VellaLix.Module.Log
             }
             if (File.Exists(STR_LOG_UPLOAD_ZIP_PATH))
             {
-                startZipUploadLogs(comments);
+                mHandler.postAction(() => startZipUploadLogs(comments));
             }
             uploadLastCrashLog();
         }
@@ -269,8 +269,8 @@ namespace VellaLix.Module.Log
         }
 
         /// <summary>
-        /// Builds the query string by plain concatenation, so comments are not URL-encoded. The
-        /// server URI must already contain a query, because "&amp;" is appended.
+        /// Builds the query string by concatenation, with the comments URL-encoded. The server URI
+        /// must already contain a query, because "&amp;" is appended.
         /// </summary>
         private void startSendCommands(string comments, bool withLog, bool inWifi,bool isCrashed)
         {
@@ -285,7 +285,7 @@ namespace VellaLix.Module.Log
             {
                 logComments = STR_CLIENT_TYPE + "_crash_" + VersionUtil.getSoftwareVersion() + "_" + comments;
             }
-            urlWithData += "&comments=" + logComments;
+            urlWithData += "&comments=" + Uri.EscapeDataString(logComments);
 
             if (withLog)
             {
@@ -361,6 +361,15 @@ namespace VellaLix.Module.Log
         {
             int result = -1;
             int error = -1;
+            // The dumps copied into the zip; only these are marked as uploaded below.
+            List<string> sentDumps = new List<string>();
+            if (Directory.Exists(STR_LOG_UPLOAD_FOLDER))
+            {
+                foreach (string copy in Directory.GetFiles(STR_LOG_UPLOAD_FOLDER, "*.dmp"))
+                {
+                    sentDumps.Add(STR_LOG_FOLDER + copy.Substring(STR_LOG_UPLOAD_FOLDER.Length));
+                }
+            }
             //0.  Clear Room Upload Log Folder
             if (Directory.Exists(STR_LOG_UPLOAD_FOLDER))
             {
@@ -389,6 +398,12 @@ namespace VellaLix.Module.Log
                 {
                     foreach (String file in unloadDmpFiles)
                     {
+                        // A dump left out of the zip (in a subfolder, or newer than the zip) was
+                        // not sent and keeps its name.
+                        if (!sentDumps.Contains(file))
+                        {
+                            continue;
+                        }
                         string sourceName = file;
                         // Strips the extension, for example "a\b.dmp" becomes "a\b" and then
                         // "a\b_upload.dmp". The null check never fails, because Remove does not
@@ -485,7 +500,7 @@ namespace VellaLix.Module.Log
             string urlWithData = mRestAPI.getLogUploadServerUri().ToString();
             byte[] logFileData = null;
             string logComments = STR_CLIENT_TYPE + "_feedback_" + VersionUtil.getSoftwareVersion() + "_" + comments;
-            urlWithData += "&comments=" + logComments;
+            urlWithData += "&comments=" + Uri.EscapeDataString(logComments);
 
             if (File.Exists(file))
             {

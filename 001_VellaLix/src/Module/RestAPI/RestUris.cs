@@ -701,7 +701,7 @@ namespace VellaLix.Module.RestAPI
         public Uri getSDKUser(string extId, string displayName, string extUserId)
         {
             string path = this.mPathPrefix + "sdk/user?extId={0}&displayName={1}";
-            path = string.Format(path, extId, displayName);
+            path = string.Format(path, extId, Uri.EscapeDataString(displayName));
             // externalUserId is added only when it is non-null and non-empty.
             if (extUserId != null && extUserId.Length > 0)
             {
@@ -973,7 +973,7 @@ namespace VellaLix.Module.RestAPI
         public string model;
         public override string ToString()
         {
-            return "LoginRequest [account=" + this.account + ", password=" + this.password + ", deviceSn=" + this.deviceSn + ", deviceDisplayName=" + this.deviceDisplayName + ", type=" + this.deviceType + ", model=" + this.model + "]";
+            return "LoginRequest [account=" + this.account + ", password=***, deviceSn=" + this.deviceSn + ", deviceDisplayName=" + this.deviceDisplayName + ", type=" + this.deviceType + ", model=" + this.model + "]";
         }
     }
 

@@ -215,10 +215,10 @@ namespace VellaLix.Service.Types
         }
 
         /// <summary>
-        /// Hides object.ToString. Null strings print as "null". The label "mFeccClosed" shows
+        /// Overrides object.ToString. Null strings print as "null". The label "mFeccClosed" shows
         /// mFeccControlOpened.
         /// </summary>
-        public string ToString()
+        public override string ToString()
         {
             string res = "DBNemoRoomConfig: ";
             res += "mSerialNumber: " + ((mSerialNumber == null) ? "null" : mSerialNumber);

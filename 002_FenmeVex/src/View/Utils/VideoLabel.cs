@@ -36,6 +36,9 @@ namespace FenmeVex.View.Utils
         void OnClosed(object sender, EventArgs e)
         {
             mIsClosed = true;
+            mParent.Closed -= OnParentWinClose;
+            mParent.LocationChanged -= ParentWindow_LocationChanged;
+            mParent.SizeChanged -= ParentWindow_SizeChanged;
         }
 
         public VideoLabel(Window parent)
@@ -111,6 +114,10 @@ namespace FenmeVex.View.Utils
                     window_rect = myScreen.WorkingArea;
                 else
                     window_rect = myScreen.Bounds;
+                // The monitor's bounds are in device pixels; the window's coordinates are not.
+                Matrix toDip = PresentationSource.FromVisual(mParent).CompositionTarget.TransformFromDevice;
+                window_rect = new Rectangle((int)(window_rect.Left * toDip.M11), (int)(window_rect.Top * toDip.M22),
+                    (int)(window_rect.Width * toDip.M11), (int)(window_rect.Height * toDip.M22));
             }
             
             double add_x = window_rect.Left;
