@@ -701,7 +701,7 @@ namespace VellaLix.Module.RestAPI
         public Uri getSDKUser(string extId, string displayName, string extUserId)
         {
             string path = this.mPathPrefix + "sdk/user?extId={0}&displayName={1}";
-            path = string.Format(path, extId, Uri.EscapeDataString(displayName));
+            path = string.Format(path, extId, Uri.EscapeDataString(displayName ?? string.Empty));
             // externalUserId is added only when it is non-null and non-empty.
             if (extUserId != null && extUserId.Length > 0)
             {
