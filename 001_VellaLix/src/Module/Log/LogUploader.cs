@@ -361,18 +361,15 @@ namespace VellaLix.Module.Log
         {
             int result = -1;
             int error = -1;
-            // The dumps copied into the zip; only these are marked as uploaded below.
             List<string> sentDumps = new List<string>();
+            //0.  Clear Room Upload Log Folder
             if (Directory.Exists(STR_LOG_UPLOAD_FOLDER))
             {
+                // The dumps copied into the zip; only these are marked as uploaded below.
                 foreach (string copy in Directory.GetFiles(STR_LOG_UPLOAD_FOLDER, "*.dmp"))
                 {
                     sentDumps.Add(STR_LOG_FOLDER + copy.Substring(STR_LOG_UPLOAD_FOLDER.Length));
                 }
-            }
-            //0.  Clear Room Upload Log Folder
-            if (Directory.Exists(STR_LOG_UPLOAD_FOLDER))
-            {
                 Directory.Delete(STR_LOG_UPLOAD_FOLDER, true);
             }
             if (httpResponse == null)
